@@ -33,7 +33,7 @@ namespace MODI {
     // Interfaces
 
     [Guid("D4073843-A58A-469A-A8E2-CFF3FF77EE4E"), TypeIdentifier]
-    [ComImport]
+    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IDocument {
         [DispId(3)]
         void Close([In] bool SaveChanges = false);
@@ -43,7 +43,7 @@ namespace MODI {
         void Create([In, MarshalAs(UnmanagedType.BStr)] string FileOpen = "");
     }
 
-    [ComImport, TypeIdentifier, Guid("AC0D48A6-886D-4EB5-A8A1-093D60B9A84A")]
+    [ComImport, TypeIdentifier, Guid("AC0D48A6-886D-4EB5-A8A1-093D60B9A84A"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IImage {
         [DispId(1)]
         Layout Layout { [return: MarshalAs(UnmanagedType.Interface)] get; }
@@ -55,7 +55,7 @@ namespace MODI {
         void OCR([In] MiLANGUAGES LangId = MiLANGUAGES.miLANG_SYSDEFAULT, [In] bool OCROrientImage=true, [In] bool OCRStraightenImage=true);
     }
 
-    [ComImport, TypeIdentifier, Guid("87D6FB47-7CFA-4DB3-82CD-E8DCC5BDA7AB")]
+    [ComImport, TypeIdentifier, Guid("87D6FB47-7CFA-4DB3-82CD-E8DCC5BDA7AB"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IMiRect {
         [DispId(1)]
         int Top { get; }
@@ -67,11 +67,75 @@ namespace MODI {
         int Bottom { get; }
     }
 
-    [Guid("895C88A9-8598-44CC-91C4-8010AE2475EB"), ComImport, TypeIdentifier]
+    [Guid("895C88A9-8598-44CC-91C4-8010AE2475EB"), ComImport, TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IMiRects :System.Collections.IEnumerable {
         [DispId(-4)]
         [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalType = "System.Runtime.InteropServices.CustomMarshalers.EnumeratorToEnumVariantMarshaler, CustomMarshalers, Version=2.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
         new System.Collections.IEnumerator GetEnumerator();
         object this[[In] int Index] { [DispId(0)] [return: MarshalAs(UnmanagedType.IDispatch)] get; }
+    }
+
+    [Guid("77096557-54CA-45C8-81C9-E70C2ABAA0FB"), ComImport, TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface IImages {
+        [DispId(1)]
+        int Count { get; }
+        object this[[In] int Index] { [DispId(0)] [return: MarshalAs(UnmanagedType.IDispatch)] get; }
+    }
+
+    [ComImport, TypeIdentifier, Guid("C300C846-A3FD-4A5B-AD65-4A6AB46B7821"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface ILayout {
+        [DispId(5)]
+        string Text { [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(6)]
+        Words Words { [return: MarshalAs(UnmanagedType.Interface)] get; }
+    }
+
+    [Guid("D8363824-4B07-423B-8803-49B470434F3D"), ComImport, TypeIdentifier, InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface IWords {
+        [DispId(1)]
+        int Count { get; }
+        object this[[In] int Index] { [DispId(0)] [return: MarshalAs(UnmanagedType.IDispatch)] get; }
+    }
+
+    [ComImport, TypeIdentifier, Guid("5612275B-B4F1-42AF-B696-360D40DF041D"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface IWord {
+        [DispId(3)]
+        int LineId { get; }
+        [DispId(4)]
+        int RegionId { get; }
+        [DispId(6)]
+        string Text { [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(9)]
+        object Rects { [return: MarshalAs(UnmanagedType.IDispatch)] get; }
+    }
+
+    // Coclasses and their default interfaces
+
+    [ComImport, Guid("D4073843-A58A-469A-A8E2-CFF3FF77EE4E"), CoClass(typeof(DocumentClass))]
+    public interface Document : IDocument {
+    }
+
+    [ComImport, Guid("40942A6C-1520-4132-BDF8-BDC1F71F547B"), ClassInterface(ClassInterfaceType.None)]
+    public class DocumentClass {
+    }
+
+    [ComImport, Guid("77096557-54CA-45C8-81C9-E70C2ABAA0FB"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface Images : IImages {
+    }
+
+    [ComImport, Guid("AC0D48A6-886D-4EB5-A8A1-093D60B9A84A"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface Image : IImage {
+    }
+
+    [ComImport, Guid("C300C846-A3FD-4A5B-AD65-4A6AB46B7821"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface Layout : ILayout {
+    }
+
+    [ComImport, Guid("D8363824-4B07-423B-8803-49B470434F3D"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface Words : IWords {
+    }
+
+    [ComImport, Guid("5612275B-B4F1-42AF-B696-360D40DF041D"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface Word : IWord {
     }
 }

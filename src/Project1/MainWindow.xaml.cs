@@ -1965,6 +1965,9 @@ namespace PelroLor
                     case 0:
                         MessageBox.Show(this.FindResource("i_msgModiError") as String);
                         return;
+                    case 2:
+                        MessageBox.Show(this.FindResource("i_msgNoModi") as String);
+                        return;
                     case 3:
                         MessageBox.Show(this.FindResource("i_msgBadLang") as String);
                         return;
