@@ -722,7 +722,7 @@ namespace PelroLor
 
         public void FlipCan()
         {
-            LightDXDLL.AD_ANNOTATE_SetRotateFlipType(hldxPtr, videoProperty.nFilpIndex);
+            LightDXDLL.AD_ANNOTATE_SetRotateFlipType(hldxPtr, videoProperty.nRotateIndex);
             LightDXDLL.AD_ANNOTATE_SetFitMode(hldxPtr, (int)ImageFitMode.OriginalRatioFillMax);
         }
 

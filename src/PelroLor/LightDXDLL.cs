@@ -11,6 +11,15 @@ namespace PelroLor
 {
 	class LightDXDLL
 	{
+        /// <summary>
+        /// AD_ANNOTATE_SetFitMode 的模式
+        /// </summary>
+        public static class fitMode
+        {
+            public const int FIT = 2;
+            public const int FIT_TO_CANAVS = 3;
+        }
+
         public struct BITMAPINFOHEADER
         {
             public UInt32 biSize;
@@ -429,5 +438,24 @@ namespace PelroLor
             Marshal.FreeHGlobal(MemPtr);
             return result;
         }
+    }
+
+    // LightDX SDK constants used by the camera window (the SDK's own header is not in this repository)
+    public static class Sharpen
+    {
+        public enum SharpenParam
+        {
+            Percent200 = 200
+        }
+    }
+
+    public enum EVideoLoopCommand
+    {
+        EGetGrabderIdle = 1
+    }
+
+    public enum ECommandReturn
+    {
+        ECR_SUCCESS = 0
     }
 }

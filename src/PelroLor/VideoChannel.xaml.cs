@@ -493,7 +493,7 @@ namespace PelroLor
                 IniTool.LoadIni(videoProperty.camType, camConfig, ofd.FileName);
                 LoadCamConfig();
 
-                if (videoProperty.deviceType == VideoProperty.DEVICE_TYPE.NI_MULTISYSTEM_CAM)
+                if (videoProperty.deviceType == VideoProperty.DeviceType.Native)
                 {
                     SetNICapParameter();
                 }

@@ -10,8 +10,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using Monotone;
-using NIDecode;
 using System.Text;
 using System.ComponentModel;
 using System.Diagnostics;
