@@ -316,7 +316,7 @@ namespace PelroLor
         /// <summary>
         /// キャンバスを画像化して、ImageSource作成
         /// </summary>
-        public ImageSource CreatImageSoure()
+        public BitmapSource CreatImageSoure()
         {
 
             RenderTargetBitmap imgSource;
@@ -891,9 +891,9 @@ namespace PelroLor
         //
         // 画像の背景取り出し
         //
-        public ImageSource GetImageSoure()
+        public BitmapSource GetImageSoure()
         {
-            return imgBack.ImageSource;
+            return imgBack.ImageSource as BitmapSource;
         }
 
 
