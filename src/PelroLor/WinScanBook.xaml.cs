@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.IO;
 using System.Windows.Controls;
-using ImageManage;
 using System.Windows.Controls.Primitives;
 
 
@@ -416,7 +415,7 @@ namespace PelroLor
                 }
                 else
                 {
-                    config["BookMode"] = "4";
+                    config["BookMode"] = this.Model.IsMode3 ? "5" : "4";
                 }
             }
 
