@@ -1,11 +1,9 @@
 using MODI;
 using Microsoft.Win32;
 using System;
-using System.Data.SQLite;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
-using System.IO.Ports;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -13,25 +11,16 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Effects;
-using System.Windows.Printing;
 using System.Text;
 using System.Threading;
 using System.Windows.Threading;
 using System.Windows.Interop;
-using Microsoft.Win32.TaskScheduler;
 using System.Printing;
 
-using MaxRev.Gdi2Pdf;
-using iTextSharp.text;
-using iTextSharp.text.pdf;
 using System.Linq.Expressions;
 using System.Resources;
 using System.Drawing;
 
-using PelroLor.UI;
-using PelroLor.Tools;
-using PelroLor.Scheduler;
-using PelroLor.Properties;
 
 namespace PelroLor
 {

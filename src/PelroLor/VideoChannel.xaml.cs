@@ -9,7 +9,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Input;
 using System.ComponentModel;
 using System.IO;
-using PelroLor.Properties;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.Windows.Threading;

@@ -1,6 +1,5 @@
 namespace PelroLor
 {
-    using PelroLor.Properties;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;

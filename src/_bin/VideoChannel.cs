@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using NICapture;
 using System;
 using System.Windows;
 using System.Windows.Media;
@@ -9,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Windows.Interop;
-using ImageProcess;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
@@ -56,7 +54,6 @@ namespace PelroLor
         public VideoProperty videoProperty;
         public bool allowClose;
         private Dictionary<string, string> camConfig;
-        public static string CAM_INI;
         private bool isGrabBook;
         private LinearGradientBrush lightBackBrush;
         private DoubleAnimation camLoadAnimation;

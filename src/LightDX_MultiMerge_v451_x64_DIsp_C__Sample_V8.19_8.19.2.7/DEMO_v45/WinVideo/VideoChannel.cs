@@ -19,7 +19,6 @@ using Microsoft.Win32;
 namespace PelroLor {
     public partial class VideoChannel : Window {
         
-        public delegate void DelFormKeyDown(VideoChannel channel, System.Windows.Input.Key key, bool ctrl, bool alt, bool shift);
         
         private void SaveImageEnhance(string filename) {
             if (camConfig == null)

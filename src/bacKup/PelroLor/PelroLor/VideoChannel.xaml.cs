@@ -4,18 +4,13 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using NationalInstruments.IMAQ;
-using NIControl;
 using PelroLor;
 using System.Drawing.Text;
 using System.Printing;
 using System.Drawing.Imaging;
 using System.Drawing;
-using NIFixMethod;
 using System.Windows.Ink;
-using WPF.MDI;
 using System.Net.Sockets;
-using BardcodeSDK;
 
 namespace PelroLor
 {
