@@ -3,6 +3,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Data;
 using System.Windows.Shapes;
 using PelroLor;
 using System.Drawing.Text;
@@ -304,6 +306,8 @@ namespace PelroLor
             checkFill.Unchecked += checkFill_Unchecked;
             panelOpacity = new StackPanel();
             sliderOpacity1 = new Slider();
+            sliderOpacity1.Maximum = 1;
+            sliderOpacity1.Value = 1;
             sliderOpacity1.ValueChanged += sliderOpacity1_ValueChanged;
             textBoxOpacity1 = new System.Windows.Controls.TextBox();
             textBoxOpacity1.LostKeyboardFocus += textBoxOpacity1_LostKeyboardFocus;
@@ -450,6 +454,7 @@ namespace PelroLor
             for (int i = 0; i < 2; i++)
             {
                 ComboBoxItem deskewMethod = new ComboBoxItem();
+                deskewMethod.IsSelected = i == 0;
                 deskewMethod.Selected += cbDeskewMehod_Selected;
                 cbDeskew.Items.Add(deskewMethod);
             }
@@ -562,7 +567,357 @@ namespace PelroLor
             btnClose = new System.Windows.Controls.Button();
             btnClose.Click += btnClose_Click;
 
-            Content = borderHost;
+            // ===== 版面: 標題列與工具鈕, 影像區 borderHost, 控制面板 gridCtrl =====
+            BooleanToVisibilityConverter toVisibility = new BooleanToVisibilityConverter();
+            void Bind(FrameworkElement element, DependencyProperty property, string path, IValueConverter converter = null)
+            {
+                element.SetBinding(property, new Binding(path) { Converter = converter });
+            }
+            void BindTo(FrameworkElement element, DependencyProperty property, object source, string path, IValueConverter converter = null)
+            {
+                element.SetBinding(property, new Binding(path) { Source = source, Mode = BindingMode.TwoWay, Converter = converter });
+            }
+            T Caption<T>(T control, object content, string tip) where T : ContentControl
+            {
+                control.Content = content;
+                control.ToolTip = tip;
+                control.Margin = new Thickness(2);
+                return control;
+            }
+            T Tip<T>(T control, string tip) where T : FrameworkElement
+            {
+                control.ToolTip = tip;
+                control.Margin = new Thickness(2);
+                return control;
+            }
+            TextBlock Text(string text)
+            {
+                return new TextBlock { Text = text, Margin = new Thickness(2), VerticalAlignment = VerticalAlignment.Center };
+            }
+            WrapPanel Row(params UIElement[] items)
+            {
+                WrapPanel row = new WrapPanel();
+                foreach (UIElement item in items)
+                    row.Children.Add(item);
+                return row;
+            }
+            StackPanel Stack(params UIElement[] items)
+            {
+                StackPanel stack = new StackPanel();
+                foreach (UIElement item in items)
+                    stack.Children.Add(item);
+                return stack;
+            }
+            GroupBox Group(GroupBox group, string header, params UIElement[] items)
+            {
+                group.Header = header;
+                group.Content = Stack(items);
+                return group;
+            }
+            System.Windows.Controls.CheckBox Check(string content, string path)
+            {
+                System.Windows.Controls.CheckBox check = Caption(new System.Windows.Controls.CheckBox(), content, null);
+                Bind(check, ToggleButton.IsCheckedProperty, path);
+                return check;
+            }
+
+            // 按鈕的內容與資源
+            btnRecord.Resources["start"] = "Record";
+            btnRecord.Resources["stop"] = "Stop";
+            btnGrabs.Resources["grabStart"] = "Start";
+            btnGrabs.Resources["grabStop"] = "Stop";
+            btnCamMode.Resources["icon1"] = new System.Windows.Controls.Image { Width = 24, Height = 24 };
+            btnCamMode.Resources["icon2"] = new System.Windows.Controls.Image { Width = 24, Height = 24 };
+            btnCamMode.Child = btnCamMode.Resources["icon1"] as System.Windows.Controls.Image;
+            btnCamMode.BorderThickness = new Thickness(2);
+            btnCamMode.BorderBrush = System.Windows.Media.Brushes.Gray;
+            btnCamMode.Margin = new Thickness(2);
+            LinearGradientBrush modeBrush = new LinearGradientBrush();
+            mdoeStop1.Color = System.Windows.Media.Colors.SteelBlue;
+            modeBrush.GradientStops.Add(mdoeStop1);
+            modeBrush.GradientStops.Add(new GradientStop(System.Windows.Media.Colors.White, 1));
+            btnCamMode.Background = modeBrush;
+            for (int i = 0; i < 2; i++)
+            {
+                DoubleAnimation toMode = new DoubleAnimation(i, new Duration(System.TimeSpan.FromMilliseconds(300)));
+                Storyboard.SetTarget(toMode, btnCamMode);
+                Storyboard.SetTargetProperty(toMode, new PropertyPath("(0).(1)[0].(2)", Border.BackgroundProperty, GradientBrush.GradientStopsProperty, GradientStop.OffsetProperty));
+                Storyboard storyMode = new Storyboard();
+                storyMode.Children.Add(toMode);
+                Resources[i == 0 ? "toMode1" : "toMode2"] = storyMode;
+            }
+            DoubleAnimation touch = new DoubleAnimation(0.2, 1, new Duration(System.TimeSpan.FromMilliseconds(500)));
+            Storyboard.SetTarget(touch, btnDebug);
+            Storyboard.SetTargetProperty(touch, new PropertyPath(UIElement.OpacityProperty));
+            Storyboard storyTouch = new Storyboard();
+            storyTouch.Children.Add(touch);
+            btnDebug.Resources["Touch"] = storyTouch;
+            btnDebug.Width = 12;
+            btnDebug.Height = 12;
+            btnDebug_Fill.Color = System.Windows.Media.Colors.Gray;
+
+            objLine.Points = new PointCollection { new System.Windows.Point(0, 12), new System.Windows.Point(16, 0) };
+            objRect.Width = 16; objRect.Height = 12;
+            objEllipse.Width = 16; objEllipse.Height = 12;
+            objTriangle.Points = new PointCollection { new System.Windows.Point(8, 0), new System.Windows.Point(16, 12), new System.Windows.Point(0, 12) };
+            objPolygon.Points = new PointCollection { new System.Windows.Point(4, 0), new System.Windows.Point(16, 2), new System.Windows.Point(12, 12), new System.Windows.Point(0, 8) };
+            foreach (Shape shape in new Shape[] { objLine, objRect, objEllipse, objTriangle, objPolygon })
+                shape.StrokeThickness = 2;
+
+            // 清單
+            string[] thickness = { "2", "3", "5", "8" };
+            for (int i = 0; i < btnThick.ContextMenu.Items.Count; i++)
+            {
+                ((MenuItem)btnThick.ContextMenu.Items[i]).Header = thickness[i];
+                ((MenuItem)btnThick.ContextMenu.Items[i]).Tag = thickness[i];
+            }
+            btnText2.Header = "Text";
+            btnPolygon2.Header = "Polygon";
+            btnTriangle2.Header = "Triangle";
+            btnEllipse2.Header = "Ellipse";
+            btnRectange2.Header = "Rectangle";
+            btnLine2.Header = "Line";
+            string[] figures = { "1", "01", "001", "0001", "00001", "000001" };
+            int[] figureLimits = { 0, 99, 999, 9999, 99999, 999999 };
+            for (int i = 0; i < figures.Length; i++)
+                comboFileNameFigure.Items.Add(new TextBlock { Text = figures[i], Tag = figureLimits[i] });
+            comboFileNameFigure.SelectedIndex = 0;
+            ((ComboBoxItem)cbDeskew.Items[0]).Content = "Original";
+            ((ComboBoxItem)cbDeskew.Items[0]).Tag = 0;
+            ((ComboBoxItem)cbDeskew.Items[1]).Content = "Binary";
+            ((ComboBoxItem)cbDeskew.Items[1]).Tag = 1;
+            cbMultiDeskew.Items.Add("Original");
+            cbMultiDeskew.Items.Add("Binary");
+            cbMultiDeskew.SelectedIndex = 0;
+            radioGrabTimer.Tag = 5;
+            radioGrabSmart.Tag = 3;
+            radioGrabTimer.GroupName = "grabFunc";
+            radioGrabSmart.GroupName = "grabFunc";
+            radioGrabTimer.IsChecked = true;
+            btnJpgQulity.ContextMenu = new System.Windows.Controls.ContextMenu();
+            btnJpgQulity.ContextMenu.Items.Add(sliderJpgQ);
+            sliderJpgQ.MinValue = 1; sliderJpgQ.MaxValue = 100; sliderJpgQ.Step = 1; sliderJpgQ.Width = 160;
+            sliderThreshold.MinValue = 0; sliderThreshold.MaxValue = 255; sliderThreshold.Step = 1;
+            sliderShadowX.MinValue = 0; sliderShadowX.MaxValue = 255; sliderShadowX.Step = 1;
+            sliderShadowY.MinValue = 0; sliderShadowY.MaxValue = 255; sliderShadowY.Step = 1;
+            sliderClenRate.MinValue = 0; sliderClenRate.MaxValue = 1; sliderClenRate.Step = 0.01;
+
+            // 相機開啟前不可用
+            foreach (UIElement element in new UIElement[] { btnGrab, btnGrabs, colorModeBox, btnParameter, btnEnhance, btnGrabBook,
+                btnResolution, btnAdjustFov, checkDAEC, btnMirrorHor, btnMirrorVer, btnPerspective, btnPerspectiveI, checkPerspective })
+                element.IsEnabled = false;
+
+            // 標題列: 文件版工具鈕, 簡報版 (II) 工具鈕, 視窗鈕
+            System.Windows.Controls.Button btnFull = Caption(new System.Windows.Controls.Button(), "[ ]", "Maximise");
+            btnFull.Click += btnFull_Click;
+            StackPanel panelWindow = Stack(Caption(btnFlowChange, "<>", "Panel side"), Caption(btnMin, "_", "Minimise"), btnFull,
+                Caption(btnEnd, "Hide", "Hide this camera"), Caption(btnClose, "X", "Close the program"));
+            panelWindow.Orientation = Orientation.Horizontal;
+            DockPanel.SetDock(panelWindow, Dock.Right);
+
+            WrapPanel toolDocument = Row(Caption(btnGrab, "Grab", "Snapshot"), Caption(btnRecord, btnRecord.Resources["start"], "Record"),
+                Caption(btnRotateLeft, "Rotate L", "Rotate left"), Caption(btnRotateRight, "Rotate R", "Rotate right"),
+                Caption(btnZoomIn, "+", "Zoom in"), Caption(btnZoomBack, "1:1", "Zoom back"), Caption(btnZoomOut, "-", "Zoom out"),
+                Caption(btnAddCam, "Add Cam", "Show a second camera"), Caption(btnChangeCam, "Change Cam", "Switch to the next camera"),
+                btnCamMode, Caption(btnMaskA4, "A4", "Mask A4"), Caption(btnMaskA5, "A5", "Mask A5"));
+            Bind(toolDocument, VisibilityProperty, "IsDocument", toVisibility);
+
+            Grid gridCamII = new Grid();
+            gridCamII.ColumnDefinitions.Add(new ColumnDefinition());
+            gridCamII.ColumnDefinitions.Add(new ColumnDefinition());
+            gridCamII.RowDefinitions.Add(new RowDefinition());
+            gridCamII.RowDefinitions.Add(new RowDefinition());
+            gridCamII.Children.Add(Caption(btnGrabII, "Grab", "Snapshot"));
+            gridCamII.Children.Add(Caption(btnAddCamII, "Add Cam", "Show a second camera"));
+            gridCamII.Children.Add(Caption(btnRecordII, "Record", "Record"));
+            gridCamII.Children.Add(Caption(btnChangeCamII, "Change Cam", "Switch to the next camera"));
+            Grid.SetColumn(btnAddCamII, 1);
+            Grid.SetRow(btnRecordII, 1);
+            Grid.SetColumn(btnChangeCamII, 1);
+            Grid.SetRow(btnChangeCamII, 1);
+            Caption(btnZoomOG, "1:1 px", "Original size").Visibility = Visibility.Collapsed;
+            Caption(btnDevice, "Cameras", "Edit the cameras").Visibility = Visibility.Collapsed;
+            WrapPanel toolBriefing = Row(gridCamII, Caption(btnRotateLeft2, "Rotate L", "Rotate left"), Caption(btnRotateRight2, "Rotate R", "Rotate right"),
+                Caption(btnZoomIn2, "+", "Zoom in"), btnZoomOG, Caption(btnZoomBack2, "1:1", "Zoom back"), Caption(btnZoomOut2, "-", "Zoom out"),
+                Caption(btnToViewer, "Viewer", "Show the viewer"), btnDevice);
+            Bind(toolBriefing, VisibilityProperty, "IsBriefing", toVisibility);
+
+            TextBlock textTitle = Text(string.Empty);
+            textTitle.Foreground = System.Windows.Media.Brushes.White;
+            textTitle.SetBinding(TextBlock.TextProperty, new Binding("Title") { Source = this });
+            DockPanel titlePanel = new DockPanel();
+            titlePanel.Children.Add(panelWindow);
+            titlePanel.Children.Add(Stack(textTitle, toolDocument, toolBriefing));
+            titleBar.Child = titlePanel;
+            titleBar.Background = new SolidColorBrush(System.Windows.Media.Color.FromRgb(0x30, 0x30, 0x30));
+            lightBorder.Height = 4;
+
+            // 標記頁: 畫圖工具, 顏色, 框線/填滿, 透明度
+            System.Windows.Controls.Button btnShape = Caption(btnShapeMenu, "Shapes", "Shape tools");
+            panelColor2.ColumnDefinitions.Add(new ColumnDefinition());
+            panelColor2.ColumnDefinitions.Add(new ColumnDefinition());
+            panelColor2.Children.Add(Caption(btnColor1, "Line", "Line colour"));
+            panelColor2.Children.Add(Caption(btnColor2, "Fill", "Fill colour"));
+            Grid.SetColumn(btnColor2, 1);
+            sliderOpacity1.Width = 120;
+            textBoxOpacity1.Width = 40;
+            textBoxOpacity1.Text = "1";
+            panelOpacity.Orientation = Orientation.Horizontal;
+            panelOpacity.Children.Add(Text("Opacity"));
+            panelOpacity.Children.Add(Tip(sliderOpacity1, "Opacity"));
+            panelOpacity.Children.Add(textBoxOpacity1);
+            foreach (RadioButton tool in new RadioButton[] { btnCursor, btnDrag, btnMove, btnPen1, btnPen2, btnLine, btnRect, btnEllipse, btnTriangle, btnPolygon, btnText })
+                tool.GroupName = "draw";
+            panelGeneral.Children.Add(Caption(btnCursor, "Cursor", "Mask / cursor"));
+            panelGeneral.Children.Add(Caption(btnDrag, "Drag", "Drag the video"));
+            panelGeneral.Children.Add(Caption(btnMove, "Move", "Move drawings"));
+            panelGeneral.Children.Add(Caption(btnPen1, "Pen", "Pen"));
+            panelGeneral.Children.Add(Caption(btnPen2, "Marker", "Highlighter"));
+            panelGeneral.Children.Add(btnShape);
+            panelGeneral.Children.Add(Row(Caption(btnLine, objLine, "Line"), Caption(btnRect, objRect, "Rectangle"), Caption(btnEllipse, objEllipse, "Ellipse"),
+                Caption(btnTriangle, objTriangle, "Triangle"), Caption(btnPolygon, objPolygon, "Polygon"), Caption(btnText, "Text", "Text")));
+            panelGeneral.Children.Add(Caption(btnThick, "Thickness", "Line thickness"));
+            panelGeneral.Children.Add(panelColor2);
+            panelGeneral.Children.Add(Caption(checkFrame, "Frame", "Draw the frame"));
+            panelGeneral.Children.Add(Caption(checkFill, "Fill", "Fill the shape"));
+            panelGeneral.Children.Add(panelOpacity);
+            panelGeneral.Children.Add(Caption(btnClear, "Clear", "Clear the drawings"));
+            gridTab.Children.Add(panelGeneral);
+            tabMark.Header = "Mark";
+            tabMark.Content = new ScrollViewer { Content = gridTab, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+
+            // 圖庫頁: 刪除工具, 照片與影片清單
+            panelGallery.Orientation = Orientation.Horizontal;
+            scroll3.Content = panelGallery;
+            scroll3.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
+            scroll3.VerticalScrollBarVisibility = ScrollBarVisibility.Disabled;
+            scroll3.Height = 120;
+            ScrollViewer scrollVideo = new ScrollViewer { Content = panelVideo, Height = 120, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
+            tabGallery.Header = "Gallery";
+            tabGallery.Content = Stack(Text("Pictures"), Row(Caption(btnDelete, "Select", "Select pictures to delete"), Caption(btnDeleteAll, "Delete", "Delete the selected or all pictures"), labelSelect),
+                scroll3, Text("Videos"), Row(Caption(btnDelete_v, "Select", "Select videos to delete"), Caption(btnDeleteAll_v, "Delete", "Delete the selected or all videos"), labelVideo),
+                scrollVideo);
+
+            // 格式頁: 色彩模式與黑白調整, 檔案格式, 鏡像, 影像來源
+            foreach (RadioButton format in new RadioButton[] { btnFJpeg, btnFTiff, btnFBmp, btnFPng, btnFGif })
+                format.GroupName = "format";
+            StackPanel panelBinary = Stack(Text("Threshold"), sliderThreshold, Text("Shadow X"), sliderShadowX, Text("Shadow Y"), sliderShadowY, Text("Clean"), sliderClenRate);
+            BindTo(panelBinary, VisibilityProperty, btnBinarySet, "IsChecked", toVisibility);
+            Group(colorModeBox, "Colour mode", Row(Caption(radioColor, "Colour", null), Caption(radioGray, "Gray", null), Caption(radioBinary, "B/W", null),
+                Caption(btnBinarySet, "B/W settings", "Threshold and shade removal")), panelBinary);
+            Group(groupVideo, "Video", Tip(comboSrc, "Video source"), Row(Caption(btnResolution, "Resolution", "Resolution and DPI"), Caption(btnAdjustFov, "FOV", "Calibrate the field of view")),
+                Row(Text("DPI"), textDPI), Row(Text("Size"), textResolution));
+            Bind(btnResolution, VisibilityProperty, "FunResolution", toVisibility);
+            tabFormat.Header = "Format";
+            tabFormat.Content = new ScrollViewer
+            {
+                VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
+                Content = Stack(colorModeBox, Text("File format"), Row(Caption(btnFJpeg, "JPG", null), Caption(btnFTiff, "TIFF", null), Caption(btnFBmp, "BMP", null),
+                    Caption(btnFPng, "PNG", null), Caption(btnFGif, "GIF", null), Caption(btnJpgQulity, "Quality", "JPG quality")),
+                    Row(Caption(btnMirrorHor, "Mirror H", "Mirror horizontally"), Caption(btnMirrorVer, "Mirror V", "Mirror vertically")), groupVideo)
+            };
+
+            // 進階頁: 定時/智慧拍照, 書本, 資料夾與檔名, 透視, 參數, 影像處理與其設定
+            textBoxTime.Width = 40;
+            textBoxFolder.Width = 150;
+            textBoxFile.Width = 100;
+            panelGrabFunc.Children.Add(Row(Caption(radioGrabTimer, "Timer", "Capture at each interval"), Caption(radioGrabSmart, "Smart", "Capture when the page is still"),
+                Tip(textBoxTime, "Interval (s)")));
+            System.Windows.Controls.CheckBox checkCab = Check("CAB (colour + B/W)", "IsFunCabCheck");
+            Bind(checkCab, VisibilityProperty, "FunCAB", toVisibility);
+            System.Windows.Controls.CheckBox checkDs = Check("Dual-camera snapshot", "IsFunDsCheck");
+            Bind(checkDs, IsEnabledProperty, "IsFunDsEnable");
+            Bind(checkDs, VisibilityProperty, "FunDoubleSnapshot", toVisibility);
+            WrapPanel panelPerspective = Row(Caption(checkPerspective, "Perspective", "Correct the perspective"), Caption(btnPerspective, "Set", "Set the perspective points"));
+            Bind(panelPerspective, VisibilityProperty, "FunPerspective", toVisibility);
+            Caption(checkActivateViewer, "Activate viewer", "Bring the viewer to the front").Visibility = Visibility.Collapsed;
+            WrapPanel panelHotkey = Row(Text("Snapshot key"), cbSnapshotKey);
+            Bind(panelHotkey, VisibilityProperty, "FunCustomHotkey", toVisibility);
+            Bind(labeDebug, ContentProperty, "MsgDebug");
+
+            ToggleButton btnWatermark = Caption(new ToggleButton(), "Watermark", "Add the watermark");
+            Bind(btnWatermark, ToggleButton.IsCheckedProperty, "IsWatermarkChecked");
+            Bind(btnMerge, ToggleButton.IsCheckedProperty, "IsMergeCheck");
+            Bind(checkPage, ToggleButton.IsCheckedProperty, "IsMergeCheck");
+            Bind(btnMultiDeskew, ToggleButton.IsCheckedProperty, "IsMultiDeskewCheck");
+            Bind(checkMultiDeskew, ToggleButton.IsCheckedProperty, "IsMultiDeskewCheck");
+            BindTo(btnDeskew, ToggleButton.IsCheckedProperty, checkDeskew, "IsChecked");
+            BindTo(btnFtp, ToggleButton.IsCheckedProperty, checkFtpGrab, "IsChecked");
+            Bind(btnGrabToViewer, VisibilityProperty, "FunCustomView", toVisibility);
+            WrapPanel panelPerspectiveI = Row(Caption(btnPerspectiveI, "Perspective", "Correct the perspective"), Caption(btnSetPerspective, "...", "Set the perspective points"));
+            Bind(panelPerspectiveI, VisibilityProperty, "FunPerspective", toVisibility);
+            panelMultiDeskew.ColumnDefinitions.Add(new ColumnDefinition());
+            panelMultiDeskew.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            panelMultiDeskew.Children.Add(Caption(btnMultiDeskew, "Multi-deskew", "Crop and deskew several documents"));
+            panelMultiDeskew.Children.Add(Caption(btnSetMultiDeskew, "...", "Multi-deskew settings"));
+            Grid.SetColumn(btnSetMultiDeskew, 1);
+            panelImgPro.Children.Add(Stack(panelPerspectiveI, Row(Caption(btnDeskew, "Deskew", "Deskew"), Caption(btnSetDeskew, "...", "Deskew settings")), panelMultiDeskew,
+                Caption(btnInvert, "Negative", "Invert the colours"), Row(Caption(btnMerge, "Merge", "Two pages in one picture"), Caption(btnSetMerge, "...", "Merge settings")),
+                Row(btnWatermark, Caption(btnSetWatermark, "...", "Watermark settings")), Caption(btnSetRecognition, "Recognition...", "OCR, barcode and ID form after each snapshot"),
+                Row(Caption(btnFtp, "FTP", "Upload each snapshot"), Caption(btnSetFtp, "...", "FTP settings")), Caption(btnGrabToViewer, "To viewer", "Show each snapshot in the viewer"),
+                checkCab, checkDs));
+
+            Group(groupDeskew, "Deskew", Caption(checkDeskew, "Deskew", null), Caption(checkDeskewFill, "Fill the edges", null), Tip(cbDeskew, "Method"), Caption(btnDeskewOk, "OK", null));
+            Group(groupMerge, "Merge", Caption(checkPage, "Two pages in one picture", null), Row(Caption(radioHor, "Side by side", null), Caption(radioVer, "One above the other", null)), Caption(btnMergeOk, "OK", null));
+            Group(groupRecognition, "Recognition", Check("OCR", "IsOcrChecked"), Check("Barcode", "IsBarcodeChecked"), Check("ID form", "IsIdChecked"),
+                Row(Text("OCR language"), comboOcrLang), Caption(btnRecognitionOk, "OK", null));
+            foreach (System.Windows.Controls.TextBox ip in new System.Windows.Controls.TextBox[] { textIP24, textIP16, textIP8, textIP0, textFtpPort })
+                ip.Width = 34;
+            textBoxHost.Width = 150;
+            textFtpFolder.Width = 150;
+            textFtpAccount.Width = 150;
+            pwBoxFtp.Width = 150;
+            radioFtpHost.GroupName = "ftpUrl";
+            radioFtpIp.GroupName = "ftpUrl";
+            radioFtpHost.IsChecked = true;
+            radioHor.IsChecked = true;
+            Group(groupFtp, "FTP", Row(Caption(radioFtpHost, "Host", null), Tip(textBoxHost, "ftp://host")), Row(Caption(radioFtpIp, "IP", null), textIP24, Text("."), textIP16, Text("."), textIP8, Text("."), textIP0, Text(":"), Tip(textFtpPort, "Port")),
+                Row(Text("Folder"), textFtpFolder), Row(Text("Account"), textFtpAccount), Row(Text("Password"), pwBoxFtp),
+                Caption(checkFtpGrab, "Upload each snapshot", null), Row(Caption(btnTestFtp, "Test FTP", null), Caption(btnFtpOk, "OK", null)));
+            Group(groupMultiDeskew, "Multi-deskew", Caption(checkMultiDeskew, "Multi-deskew", null), Tip(cbMultiDeskew, "Method"), Caption(btnMultiDeskewOk, "OK", null));
+            foreach (GroupBox group in new GroupBox[] { groupDeskew, groupMerge, groupRecognition, groupFtp, groupMultiDeskew })
+                group.Visibility = Visibility.Collapsed;
+
+            tabAdvanced.Header = "Advanced";
+            tabAdvanced.Content = new ScrollViewer
+            {
+                VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
+                Content = Stack(Row(panelGrabFunc, Caption(btnGrabs, btnGrabs.Resources["grabStart"], "Start / stop")), Caption(btnGrabBook, "Book", "Book scanning"),
+                    Row(Text("Folder"), textBoxFolder, Caption(btnBrowse, "...", "Main folder"), Caption(btnOpenFolder, "Open", "Open the folder")),
+                    Row(Text("File name"), textBoxFile, Tip(comboFileNameFigure, "Digits")), panelPerspective,
+                    Row(Caption(btnParameter, "Parameters", "Camera parameters"), Caption(btnEnhance, "Enhance", "Image enhancement"), Caption(btnDefaultEnhance, "Default", "Default enhancement")),
+                    Row(Caption(btnSaveParameter, "Save", "Save the parameters to a file"), Caption(btnLoadParameter, "Load", "Load the parameters from a file")),
+                    Row(Caption(checkFit, "Fit", "Fit the video to the window"), Caption(checkFPS, "FPS", "Show the frame rate"), Caption(checkDAEC, "DAEC", "Dynamic exposure")),
+                    checkActivateViewer, panelHotkey, panelImgPro, groupDeskew, groupMerge, groupRecognition, groupFtp, groupMultiDeskew, Row(btnDebug, labeDebug))
+            };
+            Bind(tabFormat, VisibilityProperty, "IsOpenCtrl", toVisibility);
+            Bind(tabAdvanced, VisibilityProperty, "IsOpenCtrl", toVisibility);
+
+            tabControl.Width = 280;
+            gridCtrl.Children.Add(tabControl);
+            Bind(gridCtrl, VisibilityProperty, "IsOpenUI", toVisibility);
+            Bind(gridCtrl, IsEnabledProperty, "IsEnableUI");
+
+            // 影像區與控制面板; 面板方向跟著 gridCtrl.FlowDirection (ChangeFlowDirection)
+            Grid body = new Grid();
+            body.ColumnDefinitions.Add(new ColumnDefinition());
+            body.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            body.SetBinding(FlowDirectionProperty, new Binding("FlowDirection") { Source = gridCtrl });
+            borderHost.FlowDirection = FlowDirection.LeftToRight;
+            borderHost.Background = System.Windows.Media.Brushes.Black;
+            body.Children.Add(borderHost);
+            body.Children.Add(gridCtrl);
+            Grid.SetColumn(gridCtrl, 1);
+
+            WindowStyle = WindowStyle.None;
+            ResizeMode = ResizeMode.CanResizeWithGrip;
+            DockPanel root = new DockPanel();
+            DockPanel.SetDock(titleBar, Dock.Top);
+            DockPanel.SetDock(lightBorder, Dock.Top);
+            root.Children.Add(titleBar);
+            root.Children.Add(lightBorder);
+            root.Children.Add(body);
+            Content = root;
         }
     }
 }
