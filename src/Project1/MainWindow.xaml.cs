@@ -273,6 +273,7 @@ namespace PelroLor
                     winViewer.btnToCam.Click += btnCam_Click;
 
                     winViewer.CloseApp = CloseApp;
+                    winViewer.SaveSource = SaveTo;
 
                     this.ShowInTaskbar = false;
                     this.Visibility = Visibility.Hidden;
@@ -386,7 +387,7 @@ namespace PelroLor
             {
                 default:
                     radioCams[camIndex].videoChannel.WindowState = WindowState.Normal;
-                    radioCams[camIndex].videoChannel.SetPosition(Left, Top, Width);
+                    radioCams[camIndex].videoChannel.SetPosition(Left, Top, Width, 0);
 
                     try
                     {
@@ -614,7 +615,7 @@ namespace PelroLor
                     }
 
                     winViewer.WindowState = WindowState.Normal;
-                    winViewer.SetPosition(Left + Width + radioCams[RadioCams.currentIndex].videoChannel.ActualWidth, Top);
+                    winViewer.SetPosition(Left + Width + radioCams[RadioCams.currentIndex].videoChannel.ActualWidth, Top, 0);
 
                     try
                     {
@@ -1018,20 +1019,20 @@ namespace PelroLor
             {
                 if (RadioCams.currentIndex >= 0)
                 {
-                    radioCams[RadioCams.currentIndex].videoChannel.SetPosition(Left, Top, this.Width);
+                    radioCams[RadioCams.currentIndex].videoChannel.SetPosition(Left, Top, this.Width, 0);
                     if (radioCams[RadioCams.currentIndex].videoChannel.IsVisible &&
                         !radioCams[RadioCams.currentIndex].videoChannel.WindowState.Equals(WindowState.Maximized))
                     {
-                        winViewer.SetPosition(Left + Width + radioCams[RadioCams.currentIndex].videoChannel.ActualWidth, Top);
+                        winViewer.SetPosition(Left + Width + radioCams[RadioCams.currentIndex].videoChannel.ActualWidth, Top, 0);
                     }
                     else
                     {
-                        winViewer.SetPosition(Left + Width, Top);
+                        winViewer.SetPosition(Left + Width, Top, 0);
                     }
                 }
                 else
                 {
-                    winViewer.SetPosition(Left + Width, Top);
+                    winViewer.SetPosition(Left + Width, Top, 0);
                 }
             }
         }
@@ -1579,13 +1580,13 @@ namespace PelroLor
                 case 0:
                     radioCams[RadioCams.currentIndex].videoChannel.Show();
                     radioCams[RadioCams.currentIndex].videoChannel.WindowState = WindowState.Normal;
-                    radioCams[RadioCams.currentIndex].videoChannel.SetPosition(Left, Top,Width);
+                    radioCams[RadioCams.currentIndex].videoChannel.SetPosition(Left, Top,Width, 0);
                     radioCams[RadioCams.currentIndex].videoChannel.Height = SystemParameters.FullPrimaryScreenHeight / 2;
                     radioCams[RadioCams.currentIndex].videoChannel.Width = SystemParameters.FullPrimaryScreenWidth / 2.5;
 
                     winViewer.Show();
                     winViewer.WindowState = WindowState.Normal;
-                    winViewer.SetPosition(Left + Width + radioCams[RadioCams.currentIndex].videoChannel.ActualWidth, Top);
+                    winViewer.SetPosition(Left + Width + radioCams[RadioCams.currentIndex].videoChannel.ActualWidth, Top, 0);
                     winViewer.Height = SystemParameters.FullPrimaryScreenHeight / 2;
                     winViewer.Width = SystemParameters.FullPrimaryScreenWidth / 2.5;
 
@@ -1743,7 +1744,7 @@ namespace PelroLor
 
             if (layoutMode < 3)
             {
-                winViewer.AddImage(path);
+                winViewer.AddImage(path, true);
             }
             else
             {
@@ -1811,7 +1812,7 @@ namespace PelroLor
                             data.Fullname = newName;
                             if (addAgain)
                             {
-                                winViewer.AddImage(newName);
+                                winViewer.AddImage(newName, true);
                             }
                             data.UpdateInformation();
                         }
@@ -1858,7 +1859,7 @@ namespace PelroLor
                 data.Fullname = dstName;
                 if (addAgain)
                 {
-                    winViewer.AddImage(dstName);
+                    winViewer.AddImage(dstName, true);
                 }
                 data.UpdateInformation();
             }
