@@ -71,7 +71,7 @@ namespace PelroLor
 
                 // 拍照取得完整影像
                 string filePath = Path.Combine(path, "source.jpg");
-                Path.ChangeExtension(filePath, saveFormat);
+                filePath = Path.ChangeExtension(filePath, saveFormat);
                 LightDXDLL.TakePicture(hldxPtr, filePath);
 
                 if (!File.Exists(filePath))

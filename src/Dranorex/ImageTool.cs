@@ -627,6 +627,7 @@ namespace PelroLor
 						case ".png":
 							encoder = new PngBitmapEncoder();
 							break;
+						case ".tif":
 						case ".tiff":
 						{
 							encoder = new TiffBitmapEncoder();

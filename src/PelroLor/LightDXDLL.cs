@@ -427,7 +427,7 @@ namespace PelroLor
                         pixel[i] = (byte)(255 - pixel[i]);
                     }
             }
-            BitmapSource source = BitmapSource.Create(height, width, info.biXPelsPerMeter / 100 * 2.54, info.biYPelsPerMeter / 100 * 2.54, format, null, pixel, stride);
+            BitmapSource source = BitmapSource.Create(height, width, info.biXPelsPerMeter / 100.0 * 2.54, info.biYPelsPerMeter / 100.0 * 2.54, format, null, pixel, stride);
             return source;
         }
         public static BitmapSource TakePictureH(IntPtr hldx, bool inverse = false)

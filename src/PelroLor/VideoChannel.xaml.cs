@@ -168,7 +168,7 @@ namespace PelroLor
 
         private bool GrabBook(string fileName, string fileName2, out string outName, out string outName2)
         {
-            BitmapSource targetBitmap = TakePicture();
+            BitmapSource targetBitmap = LightDXDLL.TakePictureH(hldxPtr, btnInvert.IsChecked.Value); // SplitImage 為每一頁加浮水印
 
             if (targetBitmap == null)
             {
@@ -318,7 +318,7 @@ namespace PelroLor
             sec = GrabInterval;
             if (sec < 3)
             {
-                GrabInterval = 3;
+                GrabInterval = sec = 3;
             }
             min = sec / 60;
             if (min != 0)
@@ -736,8 +736,9 @@ namespace PelroLor
         {
             if (!isCancel)
             {
-                if (btnPerspective.Tag != null)
-                    winCanvas.ObjMode = (int)btnPerspective.Tag;
+                object mode = (App.Version < 3) ? btnPerspectiveI.Tag : btnPerspective.Tag;
+                if (mode != null)
+                    winCanvas.ObjMode = (int)mode;
             }
             PerspectiveLeave();
             if (value)

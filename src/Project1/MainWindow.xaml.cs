@@ -1899,7 +1899,7 @@ namespace PelroLor
                 if (Directory.GetParent(folderBrowserDialog.SelectedPath) != null) //如果有父層
                 {
                     goToFolder = Directory.GetParent(folderBrowserDialog.SelectedPath).FullName; //父層是最終路徑
-                    string photoPath = Path.GetFileNameWithoutExtension(folderBrowserDialog.SelectedPath); //選的資料夾是影像路徑
+                    string photoPath = Path.GetFileName(folderBrowserDialog.SelectedPath); //選的資料夾是影像路徑
                     radioCams[RadioCams.currentIndex].videoChannel.FolderPath = photoPath;
                     radioCams[RadioCams.currentIndex].videoChannel.textBoxFolder.Text = photoPath; //顯示
                 }
@@ -2168,6 +2168,7 @@ namespace PelroLor
                         encoder = new GifBitmapEncoder();
                         break;
 
+                    case ".tif":
                     case ".tiff":
                         encoder = new TiffBitmapEncoder();
                         FormatConvertedBitmap tempBitmap = new FormatConvertedBitmap();

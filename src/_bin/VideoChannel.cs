@@ -274,6 +274,7 @@ namespace PelroLor
             {
                 case ".bmp": s = "1"; break;
                 case ".png": s = "2"; break;
+                case ".tif":
                 case ".tiff": s = "3"; break;
                 case ".gif": s = "4"; break;
             }

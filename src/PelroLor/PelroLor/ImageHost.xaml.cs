@@ -165,6 +165,18 @@ namespace PelroLor
 
             try
             {
+                // 複数ページのtiffなら、その他のページを先に読み込む (path が同じファイルでも失われないように)
+                List<BitmapFrame> otherPages = new List<BitmapFrame>();
+                string ext = System.IO.Path.GetExtension(filename);
+                if (format == 5 && (ext == ".tif" || ext == ".tiff"))
+                {
+                    TiffBitmapDecoder decoder =
+                        new TiffBitmapDecoder(new Uri(filename), BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
+                    for (int i = 1; i < decoder.Frames.Count; i++)
+                    {
+                        otherPages.Add(decoder.Frames[i]);
+                    }
+                }
 
                 using (FileStream fs = new FileStream(path, FileMode.Create))
                 {
@@ -223,17 +235,9 @@ namespace PelroLor
                             converted.DestinationFormat = PixelFormats.Bgr24;
                             converted.EndInit();
                             enc.Frames.Add(BitmapFrame.Create(converted));
-                            if (System.IO.Path.GetExtension(filename) == ".tif") // 複数ページのtiffなら、その他のページを追加
+                            foreach (BitmapFrame page in otherPages) // 複数ページのtiffなら、その他のページを追加
                             {
-                                TiffBitmapDecoder decoder =
-                                    new TiffBitmapDecoder(new Uri(filename), BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
-                                if (decoder.Frames.Count > 1)
-                                {
-                                    for (int i = 1; i < decoder.Frames.Count; i++)
-                                    {
-                                        enc.Frames.Add(decoder.Frames[i]);
-                                    }
-                                }
+                                enc.Frames.Add(page);
                             }
                             enc.Save(fs);
                             return; // 1ページずつTiff保存(Scan)の保存処理簡略化のため
@@ -275,6 +279,7 @@ namespace PelroLor
                     break;
 
                 case ".tif":
+                case ".tiff":
                     SaveCanvas(path, 5, jpgQuality);
                     break;
             }
@@ -306,6 +311,7 @@ namespace PelroLor
                     break;
 
                 case ".tif":
+                case ".tiff":
                     SaveCanvas(path, 5, 70);
                     break;
             }
