@@ -70,7 +70,7 @@ namespace PelroLor
             {
                 { "NumOfDevice", "0" }, { "UiScale", "1" }, { "StartCam", "0" },
                 { "Path", Path.Combine(Path.GetPathRoot(startupPath), "Snapshot") }, { "LayoutMode", "0" },
-                { "Top", "0" }, { "Left", "0" }, { "NICapUsbName", "" }, { "ViewerHeight", "" }, { "ViewerWidth", "" },
+                { "Top", "0" }, { "Left", "0" }, { "NICapUsbName", "" }, { "ViewerHeight", "0" }, { "ViewerWidth", "0" },
                 { "DpiMode", "0" }, { "Version", "0" }, { "CustomVersion", "0" }, { "FuncEnable", new string('0', FuncEnable.Length) }
             };
             IniTool.LoadIni(SECTION_MAIN, ConfigMain, file);
@@ -109,8 +109,7 @@ namespace PelroLor
             ScanConfig config = new ScanConfig();
             foreach (string key in new[] { "Name", "DeviceName", "PID", "VID", "SmartGrabPara", "SaveName", "FtpUrl", "FtpDirectory",
                 "FtpWord", "FtpAccount", "FtpIp", "BookFolder", "WMarkTxtContent", "WMarkTxtColor", "WMarkTxtFont", "WMarkImgPath",
-                "WMarkFormatIndex", "WMarkTxtOpacity", "WMarkTxtSize", "WMarkImgOpacity", "WMarkImgW", "WMarkImgH", "WMarkAlignment",
-                "Height", "Width" })
+                "WMarkFormatIndex", "WMarkTxtOpacity", "WMarkTxtSize", "WMarkImgOpacity", "WMarkImgW", "WMarkImgH", "WMarkAlignment" })
             {
                 config[key] = string.Empty;
             }
@@ -118,12 +117,13 @@ namespace PelroLor
                 "MergeChecked", "Deskew", "DeskewMethod", "MultiDeskew", "MultiDeskewMethod", "Negative", "OCRLang", "Recognition",
                 "FtpChecked", "FtpUrlType", "GrabFunc", "BookPDFChecked", "BookRemoveFinger", "BookCorrectCurve", "BookRemoveLine",
                 "BookLineWidth", "BookCCurveMode", "BookRed", "BookBlue", "BookRange", "BookMode", "BookPage", "ImageFormat",
-                "MarkEnable", "WMarkType", "WMarkTxtBold", "WMarkTxtItalic", "ResolutionIndex" })
+                "MarkEnable", "WMarkType", "WMarkTxtBold", "WMarkTxtItalic", "ResolutionIndex", "Height", "Width" })
             {
                 config[key] = "0";
             }
             config["Name"] = string.Format("Cam{0}", ConfigCam.Count + 1);
             config["DeviceType"] = "DirectShow";
+            config["OCRLang"] = "-1";
             config["Pipes"] = "1";
             config["ClientImagePath"] = config["Name"];
             config["SaveName"] = "IMG";

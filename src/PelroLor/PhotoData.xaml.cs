@@ -64,6 +64,7 @@ namespace PelroLor
         {
             try
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
                 ImageTool.SaveImage(image, path, saveFormat, depth, jpgQuality);
             }
             catch (Exception ex)

@@ -18,25 +18,29 @@ namespace PelroLor
             get { return DataContext as ModelViewer; }
         }
 
-        private void btnImages_Click(object sender, RoutedEventArgs e)
+        private static string[] OpenFiles(string filter)
         {
             System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog();
             dialog.Multiselect = true;
-            dialog.Filter = "Image|*.jpg;*.jpeg;*.png;*.bmp;*.gif;*.tif;*.tiff";
-            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            dialog.Filter = filter;
+            return (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK) ? dialog.FileNames : null;
+        }
+
+        private void btnImages_Click(object sender, RoutedEventArgs e)
+        {
+            string[] files = OpenFiles("Image|*.jpg;*.jpeg;*.png;*.bmp;*.gif;*.tif;*.tiff");
+            if (files != null)
             {
-                Model.ImageFiles = dialog.FileNames;
+                Model.ImageFiles = files;
             }
         }
 
         private void btnImcs_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog();
-            dialog.Multiselect = true;
-            dialog.Filter = "IMC|*.imc";
-            if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            string[] files = OpenFiles("IMC|*.imc");
+            if (files != null)
             {
-                Model.ImcFiles = dialog.FileNames;
+                Model.ImcFiles = files;
             }
         }
 

@@ -15,6 +15,7 @@ namespace PelroLor.Tests
     {
         readonly Process server;
         readonly int port;
+        readonly string root;
 
         public FtpToolTests()
         {
@@ -23,7 +24,7 @@ namespace PelroLor.Tests
             port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
 
-            string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
             string script = "from pyftpdlib.authorizers import DummyAuthorizer\n" +
                             "from pyftpdlib.handlers import FTPHandler\n" +
                             "from pyftpdlib.servers import FTPServer\n" +
@@ -63,6 +64,20 @@ namespace PelroLor.Tests
             string error = FtpTool.CheckConnection(url, "scanner", "wrong");
             Assert.NotEqual("Success", error);
             Assert.EndsWith("\n", error);
+        }
+
+        [Fact]
+        public void UploadToFTP_puts_the_snapshot_in_the_folder_and_reports_a_bad_address()
+        {
+            string snapshot = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".jpg");
+            byte[] bytes = new byte[5000];
+            new Random(1).NextBytes(bytes);
+            File.WriteAllBytes(snapshot, bytes);
+
+            Assert.Equal("Success", FtpTool.UploadToFTP("ftp://127.0.0.1:" + port, snapshot, "scanner", "secret"));
+            Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(root, Path.GetFileName(snapshot))));
+
+            Assert.NotEqual("Success", FtpTool.UploadToFTP("ftp://", snapshot, "scanner", "secret"));
         }
     }
 }

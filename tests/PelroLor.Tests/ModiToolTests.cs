@@ -33,6 +33,9 @@ namespace PelroLor.Tests
             Assert.Equal(new Rect(10, 60, 120, 22), result.lineRect[1]);
             Assert.Equal(new[] { 1, 1, 2, 2 }, result.lineIndex);
             Assert.Equal(20, result.avergeTextHeight);
+
+            // no word found: nothing to show
+            Assert.Null(new ModiTool("blank.jpg").ParseResult());
         }
     }
 }
