@@ -16,6 +16,7 @@ namespace PelroLor.Tests
         readonly Process server;
         readonly int port;
         readonly string root;
+        readonly string scriptFile;
 
         public FtpToolTests()
         {
@@ -32,7 +33,7 @@ namespace PelroLor.Tests
                             "a.add_user('scanner', 'secret', r'" + root + "', perm='elradfmw')\n" +
                             "FTPHandler.authorizer = a\n" +
                             "FTPServer(('127.0.0.1', " + port + "), FTPHandler).serve_forever()\n";
-            string scriptFile = Path.Combine(root, "..", Path.GetRandomFileName() + ".py");
+            scriptFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".py");
             File.WriteAllText(scriptFile, script);
             server = Process.Start(new ProcessStartInfo("/usr/bin/python3", scriptFile) { UseShellExecute = false });
 
@@ -52,6 +53,8 @@ namespace PelroLor.Tests
         public void Dispose()
         {
             server.Kill();
+            File.Delete(scriptFile);
+            Directory.Delete(root, true);
         }
 
         [Fact]
@@ -78,6 +81,7 @@ namespace PelroLor.Tests
             Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(root, Path.GetFileName(snapshot))));
 
             Assert.NotEqual("Success", FtpTool.UploadToFTP("ftp://", snapshot, "scanner", "secret"));
+            File.Delete(snapshot);
         }
     }
 }

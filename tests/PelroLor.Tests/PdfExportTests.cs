@@ -52,6 +52,7 @@ namespace PelroLor.Tests
             reader.Close();
             Assert.Equal(new[] { 50, 100 }, progress);
             Assert.True(completed);
+            Directory.Delete(folder, true);
         }
     }
 }
