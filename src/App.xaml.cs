@@ -107,14 +107,14 @@ namespace PelroLor
         public static void AddCam()
         {
             ScanConfig config = new ScanConfig();
-            foreach (string key in new[] { "Name", "DeviceName", "PID", "VID", "SmartGrabPara", "SaveName", "FtpUrl", "FtpDirectory",
+            foreach (string key in new[] { "DeviceName", "PID", "VID", "SmartGrabPara", "FtpUrl", "FtpDirectory",
                 "FtpWord", "FtpAccount", "FtpIp", "BookFolder", "WMarkTxtContent", "WMarkTxtColor", "WMarkTxtFont", "WMarkImgPath",
                 "WMarkFormatIndex", "WMarkTxtOpacity", "WMarkTxtSize", "WMarkImgOpacity", "WMarkImgW", "WMarkImgH", "WMarkAlignment" })
             {
                 config[key] = string.Empty;
             }
             foreach (string key in new[] { "CamIndex", "DebugMode", "FitMode", "RotateAngle", "Mirror", "ColorMode", "MergingVertical",
-                "MergeChecked", "Deskew", "DeskewMethod", "MultiDeskew", "MultiDeskewMethod", "Negative", "OCRLang", "Recognition",
+                "MergeChecked", "Deskew", "DeskewMethod", "MultiDeskew", "MultiDeskewMethod", "Negative", "Recognition",
                 "FtpChecked", "FtpUrlType", "GrabFunc", "BookPDFChecked", "BookRemoveFinger", "BookCorrectCurve", "BookRemoveLine",
                 "BookLineWidth", "BookCCurveMode", "BookRed", "BookBlue", "BookRange", "BookMode", "BookPage", "ImageFormat",
                 "MarkEnable", "WMarkType", "WMarkTxtBold", "WMarkTxtItalic", "ResolutionIndex", "Height", "Width" })

@@ -43,15 +43,7 @@ namespace PelroLor
 
         public PhotoData(string path, int size, int listIndex, int camIndex)
         {
-            InitializeComponent();
-            filePath = path;
-            index = listIndex;
-            image.Width = size;
-            image.Height = size;
-            if (camIndex >= 0 && camIndex < renders.Count)
-            {
-                renders[camIndex].Add(this);
-            }
+            Initialize(path, size, listIndex, camIndex);
             if (File.Exists(path))
             {
                 ShowThumbnail(size);
@@ -60,8 +52,8 @@ namespace PelroLor
         }
 
         public PhotoData(string path, BitmapSource image, string saveFormat, int size, int listIndex, int depth, int jpgQuality, int camIndex)
-            : this(path, size, listIndex, camIndex)
         {
+            Initialize(path, size, listIndex, camIndex);
             try
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
@@ -74,6 +66,19 @@ namespace PelroLor
             }
             ShowThumbnail(size);
             UpdateInformation();
+        }
+
+        private void Initialize(string path, int size, int listIndex, int camIndex)
+        {
+            InitializeComponent();
+            filePath = path;
+            index = listIndex;
+            image.Width = size;
+            image.Height = size;
+            if (camIndex >= 0 && camIndex < renders.Count)
+            {
+                renders[camIndex].Add(this);
+            }
         }
 
         public static void AddPhotoRender()

@@ -98,18 +98,23 @@ namespace PelroLor
         {
             fov.Width = width;
             fov.Height = height;
-            if (width > 0)
-            {
-                srcDpi = Math.Floor(VideoSrc.Width / width * 2.54);
-            }
+            UpdateSrcDpi();
         }
 
         public void SetVideoSize(double width, double height)
         {
             VideoSrc = new Rect(0, 0, width, height);
+            UpdateSrcDpi();
+        }
+
+        /// <summary>
+        /// 來源 dpi = 來源寬度 / 視野寬度 (公分) * 2.54
+        /// </summary>
+        private void UpdateSrcDpi()
+        {
             if (fov.Width > 0)
             {
-                srcDpi = Math.Floor(width / fov.Width * 2.54);
+                srcDpi = Math.Floor(VideoSrc.Width / fov.Width * 2.54);
             }
         }
 
