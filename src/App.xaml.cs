@@ -71,7 +71,7 @@ namespace PelroLor
                 { "NumOfDevice", "0" }, { "UiScale", "1" }, { "StartCam", "0" },
                 { "Path", Path.Combine(Path.GetPathRoot(startupPath), "Snapshot") }, { "LayoutMode", "0" },
                 { "Top", "0" }, { "Left", "0" }, { "NICapUsbName", "" }, { "ViewerHeight", "0" }, { "ViewerWidth", "0" },
-                { "DpiMode", "0" }, { "Version", "0" }, { "CustomVersion", "0" }, { "FuncEnable", new string('0', FuncEnable.Length) }
+                { "DpiMode", "0" }, { "Version", "0" }, { "CustomVersion", "0" }, { "FuncEnable", "111111111111101" }
             };
             IniTool.LoadIni(SECTION_MAIN, ConfigMain, file);
 
@@ -115,8 +115,7 @@ namespace PelroLor
             }
             foreach (string key in new[] { "CamIndex", "DebugMode", "FitMode", "RotateAngle", "Mirror", "ColorMode", "MergingVertical",
                 "MergeChecked", "Deskew", "DeskewMethod", "MultiDeskew", "MultiDeskewMethod", "Negative", "Recognition",
-                "FtpChecked", "FtpUrlType", "GrabFunc", "BookPDFChecked", "BookRemoveFinger", "BookCorrectCurve", "BookRemoveLine",
-                "BookLineWidth", "BookCCurveMode", "BookRed", "BookBlue", "BookRange", "BookMode", "BookPage", "ImageFormat",
+                "FtpChecked", "FtpUrlType", "GrabFunc", "BookPDFChecked", "BookCorrectCurve", "BookMode", "BookPage", "ImageFormat",
                 "MarkEnable", "WMarkType", "WMarkTxtBold", "WMarkTxtItalic", "ResolutionIndex", "Height", "Width" })
             {
                 config[key] = "0";
@@ -130,14 +129,21 @@ namespace PelroLor
             config["SaveDigital"] = "4";
             config["GrabIntervalTimer"] = "5";
             config["GrabIntervalSmart"] = "3";
-            config["BookDist"] = "0.00";
+            config["BookRemoveFinger"] = "1";
+            config["BookRemoveLine"] = "1";
+            config["BookLineWidth"] = "20";
+            config["BookCCurveMode"] = "3";
+            config["BookDist"] = "0.50";
+            config["BookRed"] = "160";
+            config["BookBlue"] = "110";
+            config["BookRange"] = "30";
             ConfigCam.Add(config);
         }
 
         public static void RestartApp()
         {
             System.Diagnostics.Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location);
-            Current.Shutdown();
+            Environment.Exit(0);
         }
 
         public static string AesEncryption(string text)

@@ -75,6 +75,8 @@ namespace PelroLor
             PhotoData.STRING_WHITE_TIME = (this.FindResource("c_textWriteTime") as String);
 
             InitializeComponent();
+            Storyboard.SetTarget(this.Resources["show"] as Storyboard, this);
+            Storyboard.SetTarget(this.Resources["hide"] as Storyboard, this);
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -2151,6 +2153,7 @@ namespace PelroLor
         private string SaveTo(BitmapSource bs, string ext)
         {
             string filename = radioCams[RadioCams.currentIndex].videoChannel.GetNewFileName(ext);
+            Directory.CreateDirectory(Path.GetDirectoryName(filename));
             using (FileStream stream5 = new FileStream(filename, FileMode.Create))
             {
 				BitmapEncoder encoder;
@@ -2176,11 +2179,8 @@ namespace PelroLor
                         tempBitmap.Source = bs;
                         tempBitmap.DestinationFormat = PixelFormats.Bgr24;
                         tempBitmap.EndInit();
-                        encoder.Frames.Add(BitmapFrame.Create(tempBitmap));
-                        encoder.Save(stream5);
-                        radioCams[RadioCams.currentIndex].videoChannel.AddPhotoData(filename);
-                        radioCams[RadioCams.currentIndex].videoChannel.scroll3.ScrollToRightEnd();
-                        return filename;
+                        bs = tempBitmap;
+                        break;
 
                     default:
                         encoder = new JpegBitmapEncoder();
@@ -2192,8 +2192,11 @@ namespace PelroLor
 				encoder.Save(stream5);
 				
             }
-            radioCams[RadioCams.currentIndex].videoChannel.AddPhotoData(filename);
-            radioCams[RadioCams.currentIndex].videoChannel.scroll3.ScrollToRightEnd();
+            if (radioCams[RadioCams.currentIndex].videoChannel.enableGallery)
+            {
+                radioCams[RadioCams.currentIndex].videoChannel.AddPhotoData(filename);
+                radioCams[RadioCams.currentIndex].videoChannel.scroll3.ScrollToRightEnd();
+            }
 
             return filename;
         }

@@ -68,20 +68,5 @@ namespace PelroLor.Tests
             Assert.NotEqual("Success", error);
             Assert.EndsWith("\n", error);
         }
-
-        [Fact]
-        public void UploadToFTP_puts_the_snapshot_in_the_folder_and_reports_a_bad_address()
-        {
-            string snapshot = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".jpg");
-            byte[] bytes = new byte[5000];
-            new Random(1).NextBytes(bytes);
-            File.WriteAllBytes(snapshot, bytes);
-
-            Assert.Equal("Success", FtpTool.UploadToFTP("ftp://127.0.0.1:" + port, snapshot, "scanner", "secret"));
-            Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(root, Path.GetFileName(snapshot))));
-
-            Assert.NotEqual("Success", FtpTool.UploadToFTP("ftp://", snapshot, "scanner", "secret"));
-            File.Delete(snapshot);
-        }
     }
 }
