@@ -451,7 +451,7 @@ namespace PelroLor
 
     public enum EVideoLoopCommand
     {
-        EGetGrabderIdle = 1
+        EGetGrabderIdle = 17
     }
 
     public enum ECommandReturn

@@ -139,10 +139,6 @@ namespace PelroLor
             }
             currentSelection = this;
             border.BorderBrush = Brushes.DodgerBlue;
-            if (ImageDataClick != null)
-            {
-                ImageDataClick(filePath);
-            }
         }
 
         private void UserControl_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -153,6 +149,10 @@ namespace PelroLor
                 return;
             }
             Select();
+            if (ImageDataClick != null)
+            {
+                ImageDataClick(filePath);
+            }
         }
 
         private void menuRename_Click(object sender, RoutedEventArgs e)

@@ -50,7 +50,7 @@ namespace PelroLor
             videoProperty.resIndex = comboSrc.SelectedIndex;
             LightDXDLL.StopPreview(hldxPtr);
 
-            if (videoProperty.deviceType == VideoProperty.DeviceType.NICap)
+            if (videoProperty.deviceType == VideoProperty.DeviceType.NICapUSB)
             {
                 // Test if video is available
                 int resultIdle = 0;
@@ -113,7 +113,7 @@ namespace PelroLor
                     if (hasCam) LightDXDLL.StartPreview(hldxPtr);
                 }
             }
-            else if (videoProperty.deviceType == VideoProperty.DeviceType.NICap)
+            else if (videoProperty.deviceType == VideoProperty.DeviceType.NICapUSB)
             {
                 Debug.WriteLine("NICap");
                 LightDXDLL.AD_SelectNICapSrc(hldxPtr, 0x1A3C, 0x100, videoProperty.pipes, nicapIndex, videoProperty.resIndex);

@@ -492,7 +492,7 @@ namespace PelroLor
                 IniTool.LoadIni(videoProperty.camType, camConfig, ofd.FileName);
                 LoadCamConfig();
 
-                if (videoProperty.deviceType == VideoProperty.DeviceType.Native)
+                if (videoProperty.deviceType == VideoProperty.DeviceType.NICapUSB)
                 {
                     SetNICapParameter();
                 }

@@ -50,11 +50,9 @@ namespace PelroLor
         public string camType = string.Empty;
         public int mirror = FlipMode.None;
         public int JpgQuality = 90;
-        public int Depth = 24;
         public int resIndex = 0;
         public int camIndex = 0;
         public int pipes = 1;
-        public int nRotateIndex = 0;
         public int dpiMode = 0;
         public int fitMode = 0;
         public Rect Mask = new Rect(0, 0, 1, 1);
@@ -73,6 +71,28 @@ namespace PelroLor
         public short ad04_DiffMethod;
         public short ad04_UpperPercentMean;
         public short ad04_FirstStillExtra;
+
+        /// <summary>
+        /// 存檔的位元深度, 依 colorMode: 0 彩色 24, 1 灰階 8, 2 黑白 1
+        /// </summary>
+        public int Depth
+        {
+            get { return (colorMode == 2) ? 1 : (colorMode == 1) ? 8 : 24; }
+        }
+
+        /// <summary>
+        /// rotateAngle 與 mirror 的旋轉翻轉編號 (同 System.Drawing.RotateFlipType): 0-3 旋轉 0/90/180/270, 4-7 旋轉後水平翻轉;
+        /// 垂直翻轉 = 多轉 180 再水平翻轉, 兩向翻轉 = 轉 180
+        /// </summary>
+        public int nRotateIndex
+        {
+            get
+            {
+                int turn = (int)rotateAngle / 90 + (((mirror & FlipMode.Vertical) != 0) ? 2 : 0);
+                int flip = (mirror == FlipMode.Horizontal || mirror == FlipMode.Vertical) ? 4 : 0;
+                return turn % 4 + flip;
+            }
+        }
 
         /// <summary>
         /// 影像在目前 dpi 下的大小; 未設視野時為來源大小

@@ -87,7 +87,7 @@ namespace PelroLor
             switch (videoProperty.deviceType)
             {
                 default:
-                    AD_SelectNICapSrc(hldxPtr, 0x1a3c, 100, videoProperty.pipes, NICAP_INDEX, videoProperty.resIndex);
+                    AD_SelectNICapSrc(hldxPtr, 0x1a3c, 0x100, videoProperty.pipes, NICAP_INDEX, videoProperty.resIndex);
                     nicapIndex = NICAP_INDEX;
                     break;
                 case VideoProperty.DeviceType.DirectShow:
@@ -191,9 +191,9 @@ namespace PelroLor
                 videoProperty.mirror = Convert.ToInt16(App.ConfigCam[index]["Mirror"]);
                 RotateCam();
                 UpdateSrcRect();
-                if (videoProperty.mirror >= 1)
+                if ((videoProperty.mirror & 1) != 0)
                     btnMirrorHor.IsChecked = true;
-                if (videoProperty.mirror >= 2)
+                if ((videoProperty.mirror & 2) != 0)
                     btnMirrorVer.IsChecked = true;
             }
             catch (Exception ex)
@@ -264,6 +264,8 @@ namespace PelroLor
             {
                 if (camConfig["TargetDPI"] != string.Empty)
                     videoProperty.dpi = Convert.ToDouble(camConfig["TargetDPI"]);
+                else
+                    videoProperty.dpi = videoProperty.srcDpi;
                 textDPI.Text = videoProperty.dpi.ToString();
                 LightDXDLL.SetTargetDPI(hldxPtr, (float)videoProperty.dpi);
             }

@@ -35,5 +35,30 @@ namespace PelroLor.Tests
             Assert.True(property.GetAdCamCtrlModeEnable(mode, VideoProperty.AdCamCtrlMode.agc));
             Assert.False(property.GetAdCamCtrlModeEnable(mode, VideoProperty.AdCamCtrlMode.videoTrigger));
         }
+
+        [Fact]
+        public void Rotate_flip_number_turns_a_vertical_mirror_into_a_horizontal_one_after_180_degrees()
+        {
+            // numbered as System.Drawing.RotateFlipType: 0-3 turn by 90°, 4-7 the same with a horizontal flip
+            var property = new VideoProperty { rotateAngle = 90 };
+            Assert.Equal(1, property.nRotateIndex);
+            property.mirror = VideoProperty.FlipMode.Horizontal;
+            Assert.Equal(5, property.nRotateIndex);
+            property.mirror = VideoProperty.FlipMode.Vertical;
+            Assert.Equal(7, property.nRotateIndex);
+            property.mirror = VideoProperty.FlipMode.Both;
+            Assert.Equal(3, property.nRotateIndex);
+        }
+
+        [Fact]
+        public void Depth_follows_the_colour_mode()
+        {
+            var property = new VideoProperty();
+            Assert.Equal(24, property.Depth);
+            property.colorMode = 1;
+            Assert.Equal(8, property.Depth);
+            property.colorMode = 2;
+            Assert.Equal(1, property.Depth);
+        }
     }
 }

@@ -412,7 +412,7 @@ namespace PelroLor
 
         private void LoadNICapParameter()
         {
-            if (this.videoProperty.deviceType != VideoProperty.DeviceType.Native)
+            if (this.videoProperty.deviceType != VideoProperty.DeviceType.NICapUSB)
                 return;
             try
             {

@@ -683,6 +683,13 @@ namespace PelroLor {
                 this.gridCtrl.FlowDirection = System.Windows.FlowDirection.LeftToRight;
                 this.tabControl.FlowDirection = System.Windows.FlowDirection.RightToLeft;
             }
+            // 面板換邊後, 影像視窗與遮罩跟著 borderHost 的新位置
+            if (winForm != null) {
+                this.UpdateLayout();
+                System.Windows.Point borderHostLoc = borderHost.TranslatePoint(new System.Windows.Point(), this);
+                winForm.Location = new System.Drawing.Point((int)borderHostLoc.X, (int)borderHostLoc.Y);
+                UpdateMaskLocation();
+            }
         }
 
         private void btnMaskA4_Click(object sender, RoutedEventArgs e) {

@@ -713,6 +713,7 @@ namespace PelroLor
             StackPanel panelWindow = Stack(Caption(btnFlowChange, "<>", "Panel side"), Caption(btnMin, "_", "Minimise"), btnFull,
                 Caption(btnEnd, "Hide", "Hide this camera"), Caption(btnClose, "X", "Close the program"));
             panelWindow.Orientation = Orientation.Horizontal;
+            Bind(btnMin, VisibilityProperty, "IsBriefing", toVisibility);
             DockPanel.SetDock(panelWindow, Dock.Right);
 
             WrapPanel toolDocument = Row(Caption(btnGrab, "Grab", "Snapshot"), Caption(btnRecord, btnRecord.Resources["start"], "Record"),
@@ -739,7 +740,7 @@ namespace PelroLor
             Caption(btnDevice, "Cameras", "Edit the cameras").Visibility = Visibility.Collapsed;
             WrapPanel toolBriefing = Row(gridCamII, Caption(btnRotateLeft2, "Rotate L", "Rotate left"), Caption(btnRotateRight2, "Rotate R", "Rotate right"),
                 Caption(btnZoomIn2, "+", "Zoom in"), btnZoomOG, Caption(btnZoomBack2, "1:1", "Zoom back"), Caption(btnZoomOut2, "-", "Zoom out"),
-                Caption(btnToViewer, "Viewer", "Show the viewer"), btnDevice);
+                Caption(btnToViewer, "Viewer", "Show the viewer"), btnDevice, checkActivateViewer);
             Bind(toolBriefing, VisibilityProperty, "IsBriefing", toVisibility);
 
             TextBlock textTitle = Text(string.Empty);
@@ -888,7 +889,7 @@ namespace PelroLor
                     Row(Caption(btnParameter, "Parameters", "Camera parameters"), Caption(btnEnhance, "Enhance", "Image enhancement"), Caption(btnDefaultEnhance, "Default", "Default enhancement")),
                     Row(Caption(btnSaveParameter, "Save", "Save the parameters to a file"), Caption(btnLoadParameter, "Load", "Load the parameters from a file")),
                     Row(Caption(checkFit, "Fit", "Fit the video to the window"), Caption(checkFPS, "FPS", "Show the frame rate"), Caption(checkDAEC, "DAEC", "Dynamic exposure")),
-                    checkActivateViewer, panelHotkey, panelImgPro, groupDeskew, groupMerge, groupRecognition, groupFtp, groupMultiDeskew, Row(btnDebug, labeDebug))
+                    panelHotkey, panelImgPro, groupDeskew, groupMerge, groupRecognition, groupFtp, groupMultiDeskew, Row(btnDebug, labeDebug))
             };
             Bind(tabFormat, VisibilityProperty, "IsOpenCtrl", toVisibility);
             Bind(tabAdvanced, VisibilityProperty, "IsOpenCtrl", toVisibility);
