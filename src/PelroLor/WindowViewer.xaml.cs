@@ -1260,6 +1260,7 @@ namespace PelroLor
                 string path = SaveSource(bs, ext);
                 imgHosts[0].SetImageBackground(bs, path);
                 RemoveCanvas(imgHosts[1]);
+                imgHosts[0].IsSelected = true;
             }
         }
         private void btnMergeSetting_Click(object sender, RoutedEventArgs e)

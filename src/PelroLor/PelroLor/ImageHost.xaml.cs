@@ -54,7 +54,7 @@ namespace PelroLor
         public static VisualBrush visualBrushPrototype = new VisualBrush { AlignmentX = AlignmentX.Left, AlignmentY = AlignmentY.Top };
         public static double drawOpacity = 1;
         public static string textString = String.Empty;
-        public static TextBlock textBlockPrototype;
+        public static TextBlock textBlockPrototype = new TextBlock();
         public static double thick;
         private Polyline polyLine;
         private Polygon protoPolygon;
