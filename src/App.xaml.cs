@@ -38,8 +38,6 @@ namespace PelroLor
     {
         private const string SECTION_MAIN = "Main";
         private const string SECTION_CAM = "Cam{0}";
-        private static readonly byte[] AES_KEY = Encoding.UTF8.GetBytes("PelroLor.FtpWord.Key.0123456789!");
-        private static readonly byte[] AES_IV = Encoding.UTF8.GetBytes("PelroLor.FtpWord");
 
         public static Dictionary<string, string> ConfigMain = new Dictionary<string, string>();
         public static List<ScanConfig> ConfigCam = new List<ScanConfig>();
@@ -146,14 +144,13 @@ namespace PelroLor
             Environment.Exit(0);
         }
 
+        /// <summary>
+        /// FTP 密碼: 以 Windows 使用者的資料保護 (DPAPI) 加密, 程式裡沒有金鑰
+        /// </summary>
         public static string AesEncryption(string text)
         {
-            using (Aes aes = Aes.Create())
-            using (ICryptoTransform encryptor = aes.CreateEncryptor(AES_KEY, AES_IV))
-            {
-                byte[] plain = Encoding.UTF8.GetBytes(text ?? string.Empty);
-                return Convert.ToBase64String(encryptor.TransformFinalBlock(plain, 0, plain.Length));
-            }
+            byte[] plain = Encoding.UTF8.GetBytes(text ?? string.Empty);
+            return Convert.ToBase64String(ProtectedData.Protect(plain, null, DataProtectionScope.CurrentUser));
         }
 
         public static string AesDecryption(string text)
@@ -162,12 +159,8 @@ namespace PelroLor
             {
                 return string.Empty;
             }
-            using (Aes aes = Aes.Create())
-            using (ICryptoTransform decryptor = aes.CreateDecryptor(AES_KEY, AES_IV))
-            {
-                byte[] cipher = Convert.FromBase64String(text);
-                return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(cipher, 0, cipher.Length));
-            }
+            byte[] cipher = Convert.FromBase64String(text);
+            return Encoding.UTF8.GetString(ProtectedData.Unprotect(cipher, null, DataProtectionScope.CurrentUser));
         }
     }
 }

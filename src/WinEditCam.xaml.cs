@@ -12,6 +12,7 @@ namespace PelroLor
 
 		List<TextBox> listName;
 		List<ComboBox> listCombo;
+		List<int> listIndex; // the App.ConfigCam entry of each row
 
 		#endregion
 
@@ -23,6 +24,7 @@ namespace PelroLor
 
 			listName = new List<TextBox>();
 			listCombo = new List<ComboBox>();
+			listIndex = new List<int>();
 
 			for (int i = 0; i < App.ConfigCam.Count; i++)
 			{
@@ -36,6 +38,7 @@ namespace PelroLor
 				{
 					int deviceIndex = Convert.ToInt16(App.ConfigCam[i]["CamIndex"]);
 					panelCam.Children.Add(NewItem(deviceID, listDevice, deviceIndex, deviceName));
+					listIndex.Add(i);
 				}
 				catch (Exception e)
 				{
@@ -105,31 +108,31 @@ namespace PelroLor
 				string name = listName[i].Text;
 
 				if (name != string.Empty)
-					App.ConfigCam[i]["Name"] = name;
+					App.ConfigCam[listIndex[i]]["Name"] = name;
 			}
 
 			for (int i = 0; i < listCombo.Count; i++)
 			{
 				string deviceName = listCombo[i].SelectedItem as string;
 
-				App.ConfigCam[i]["DeviceName"] = deviceName;
-				App.ConfigCam[i]["CamIndex"] = listCombo[i].SelectedIndex < 0 ? "0" : listCombo[i].SelectedIndex.ToString();
-				App.ConfigCam[i]["PID"] = "";
-				App.ConfigCam[i]["VID"] = "";
+				App.ConfigCam[listIndex[i]]["DeviceName"] = deviceName;
+				App.ConfigCam[listIndex[i]]["CamIndex"] = listCombo[i].SelectedIndex < 0 ? "0" : listCombo[i].SelectedIndex.ToString();
+				App.ConfigCam[listIndex[i]]["PID"] = "";
+				App.ConfigCam[listIndex[i]]["VID"] = "";
 			}
 
 			bool flag = true;
 			string NICapUsb = App.ConfigMain["NICapUsbName"];
 			for (int i = 0; i < listCombo.Count; i++)  // 檢查是否有兩組 NICapUSB 同時啟用
 			{
-				string deviceName = App.ConfigCam[i]["DeviceName"];
+				string deviceName = App.ConfigCam[listIndex[i]]["DeviceName"];
 				if (flag && deviceName == NICapUsb)
 				{
-					App.ConfigCam[i]["DeviceType"] = VideoProperty.DeviceType.NICapUSB.ToString();
+					App.ConfigCam[listIndex[i]]["DeviceType"] = VideoProperty.DeviceType.NICapUSB.ToString();
 					flag = false;
 				}
 				else
-					App.ConfigCam[i]["DeviceType"] = VideoProperty.DeviceType.DirectShow.ToString();
+					App.ConfigCam[listIndex[i]]["DeviceType"] = VideoProperty.DeviceType.DirectShow.ToString();
 			}
 
 			DialogResult = true;

@@ -60,6 +60,9 @@ namespace PelroLor
                 }
 
                 upSteam.Close();
+
+                ftpclt.GetResponse().Close(); // 服务器对上传文件的回应, 出错时在这里抛出
+
                 return "Success";
             }
             catch (System.Net.WebException e)

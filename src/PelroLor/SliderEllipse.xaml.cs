@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace PelroLor
 {
@@ -56,7 +57,7 @@ namespace PelroLor
                 minValue = value;
                 if (maxValue - minValue <= 0)
                 {
-                    maxValue = 1; minValue = 0;
+                    maxValue = minValue + 1; // keep the minimum; MaxValue is set after it
                 }
             }
         }
@@ -67,7 +68,7 @@ namespace PelroLor
             set
             {
                 step = value;
-                string[] strV = value.ToString().Split(new[] { '.' });
+                string[] strV = value.ToString("0.##########", CultureInfo.InvariantCulture).Split(new[] { '.' });
                 if (strV.Length > 1)
                 {
                     StringBuilder strFr = new StringBuilder(1024);
@@ -170,11 +171,11 @@ namespace PelroLor
                     double etX = Canvas.GetLeft(brickEllipse);
                     if (e.GetPosition(bar).X > etX)
                     {
-                        Value+=step;
+                        Value = Math.Min(Value + step, maxValue);
                     }
                     else
                     {
-                        Value-=step;
+                        Value = Math.Max(Value - step, minValue);
                     }
                 }
                 e.Handled = true;
@@ -184,7 +185,7 @@ namespace PelroLor
 
         private void bar_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            Canvas.SetLeft(brickEllipse, sliderValue / (maxValue-minValue) * e.NewSize.Width-shift);
+            Canvas.SetLeft(brickEllipse, (sliderValue - minValue) / (maxValue-minValue) * e.NewSize.Width-shift);
         }
 
         private void textBox_LostFocus(object sender, RoutedEventArgs e)
@@ -212,7 +213,7 @@ namespace PelroLor
 
         private double ConvertToBarValue(double value)
         {
-            return value / (maxValue - minValue) * bar.ActualWidth - shift;
+            return (value - minValue) / (maxValue - minValue) * bar.ActualWidth - shift;
         }
 
         private double ConvertToValue(double value)
@@ -220,7 +221,7 @@ namespace PelroLor
             double tobarValue=value + shift;
             if (bar.ActualWidth != 0)
             {
-                tobarValue = tobarValue / bar.ActualWidth * (maxValue - minValue);
+                tobarValue = tobarValue / bar.ActualWidth * (maxValue - minValue) + minValue;
             }
             return tobarValue;
         }

@@ -140,6 +140,8 @@ namespace PelroLor
             }
 
             winCanvas.SetHandle(hldxPtr);
+            if (!hasCam)
+                return; // no source: its size never comes, the buttons stay disabled
 
             int x0 = 0;
             int y0 = 0;
@@ -285,27 +287,27 @@ namespace PelroLor
                 case 0: // Color
                 default:
                     camConfig["SharpStill_Color"] = string.Format("{0:0}", sharp_val);
-                    camConfig["SharpScaleStill_Color"] = string.Format("{0:0.00}", sharp_scale);
+                    camConfig["SharpScaleStill_Color"] = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", sharp_scale);
                     camConfig["HisStretch_Enable_Color"] = hisAdv_enable == 0 ? "0" : "1";
                     camConfig["HisStretch_Mode_Color"] = hisAdv_enable.ToString();
                     break;
                 case 1: // Gray
                     camConfig["SharpStill_Gray"] = string.Format("{0:0}", sharp_val);
-                    camConfig["SharpScaleStill_Gray"] = string.Format("{0:0.00}", sharp_scale);
+                    camConfig["SharpScaleStill_Gray"] = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", sharp_scale);
                     camConfig["HisStretch_Enable_Gray"] = hisAdv_enable == 0 ? "0" : "1";
                     camConfig["HisStretch_Mode_Gray"] = hisAdv_enable.ToString();
                     break;
                 case 2: // Binary
                     camConfig["SharpStill_Binary"] = string.Format("{0:0}", sharp_val);
-                    camConfig["SharpScaleStill_Binary"] = string.Format("{0:0.00}", sharp_scale);
+                    camConfig["SharpScaleStill_Binary"] = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", sharp_scale);
                     camConfig["HisStretch_Enable_Binary"] = hisAdv_enable == 0 ? "0" : "1";
                     camConfig["HisStretch_Mode_Binary"] = hisAdv_enable.ToString();
                     break;
             }
-            camConfig["HisStretch_StaticLow"] = hisAdvB_static_low.ToString();
-            camConfig["HisStretch_StaticHigh"] = hisAdvB_static_high.ToString();
-            camConfig["HisStretch_DynamicLow"] = hisAdv_dyn_low.ToString();
-            camConfig["HisStretch_DynamicHigh"] = hisAdv_dyn_high.ToString();            
+            camConfig["HisStretch_StaticLow"] = hisAdvB_static_low.ToString(CultureInfo.InvariantCulture);
+            camConfig["HisStretch_StaticHigh"] = hisAdvB_static_high.ToString(CultureInfo.InvariantCulture);
+            camConfig["HisStretch_DynamicLow"] = hisAdv_dyn_low.ToString(CultureInfo.InvariantCulture);
+            camConfig["HisStretch_DynamicHigh"] = hisAdv_dyn_high.ToString(CultureInfo.InvariantCulture);            
         }
 
         private void LoadColorParameter(int mode)
@@ -341,15 +343,15 @@ namespace PelroLor
 
             LightDXDLL.AD_GetImageEnhanceStill(hldxPtr, ref sharp_val, ref sharp_scale, ref hisAdv_mode, ref hisAdv_slope);
             sharp_val = System.Convert.ToInt16(camConfig[sharp_str]);
-            sharp_scale = System.Convert.ToSingle(camConfig[scale_str]);
+            sharp_scale = System.Convert.ToSingle(camConfig[scale_str], CultureInfo.InvariantCulture);
             LightDXDLL.AD_SetImageEnhanceStill(hldxPtr, sharp_val, sharp_scale, hisAdv_mode, hisAdv_slope);
 
             bool isDAEC = Convert.ToInt16(camConfig[enable_str]) == 1;
             int hisAdv_enable = Convert.ToInt16(camConfig[mode_str]);
-            double hisAdvB_static_low = Convert.ToDouble(camConfig["HisStretch_StaticLow"]);
-            double hisAdvB_static_high = Convert.ToDouble(camConfig["HisStretch_StaticHigh"]);
-            double hisAdv_dyn_low = Convert.ToDouble(camConfig["HisStretch_DynamicLow"]);
-            double hisAdv_dyn_high = Convert.ToDouble(camConfig["HisStretch_DynamicHigh"]);
+            double hisAdvB_static_low = Convert.ToDouble(camConfig["HisStretch_StaticLow"], CultureInfo.InvariantCulture);
+            double hisAdvB_static_high = Convert.ToDouble(camConfig["HisStretch_StaticHigh"], CultureInfo.InvariantCulture);
+            double hisAdv_dyn_low = Convert.ToDouble(camConfig["HisStretch_DynamicLow"], CultureInfo.InvariantCulture);
+            double hisAdv_dyn_high = Convert.ToDouble(camConfig["HisStretch_DynamicHigh"], CultureInfo.InvariantCulture);
 
             videoProperty.adMode = videoProperty.SetAdCamCtrlMode(videoProperty.adMode, VideoProperty.AdCamCtrlMode.dynamicStretch, isDAEC);
             LightDXDLL.AD_SetAdvancedCamCtrlMode(hldxPtr, (int)videoProperty.adMode, 1);

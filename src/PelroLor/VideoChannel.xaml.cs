@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Interop;
@@ -503,7 +504,7 @@ namespace PelroLor
                     int thresholdH = Convert.ToInt16(camConfig["ThresholdH"]);
                     int shadowX = Convert.ToInt16(camConfig["ShadowX"]);
                     int shadowY = Convert.ToInt16(camConfig["ShadowY"]);
-                    float clearnRate = Convert.ToSingle(camConfig["ClenRate"]);
+                    float clearnRate = Convert.ToSingle(camConfig["ClenRate"], CultureInfo.InvariantCulture);
 
                     sliderThreshold.Value1 = thresholdL;
                     sliderThreshold.Value2 = thresholdH;
@@ -528,8 +529,8 @@ namespace PelroLor
                 {
                     videoProperty.dpiMode = Convert.ToInt16(App.ConfigMain["DpiMode"]);
                     LightDXDLL.AD_SetDPIMode(hldxPtr, videoProperty.dpiMode);
-                    videoProperty.fov.Width = Convert.ToDouble(camConfig["FOV_X"]);
-                    videoProperty.fov.Height = Convert.ToDouble(camConfig["FOV_Y"]);
+                    videoProperty.fov.Width = Convert.ToDouble(camConfig["FOV_X"], CultureInfo.InvariantCulture);
+                    videoProperty.fov.Height = Convert.ToDouble(camConfig["FOV_Y"], CultureInfo.InvariantCulture);
                     if (videoProperty.fov.Height != 0 && videoProperty.fov.Width != 0)
                     {
                         videoProperty.SetFOV(videoProperty.fov.Width, videoProperty.fov.Height);
@@ -546,7 +547,7 @@ namespace PelroLor
                 {
                     if (camConfig["TargetDPI"] != string.Empty)
                     {
-                        videoProperty.dpi = Convert.ToDouble(camConfig["TargetDPI"]);
+                        videoProperty.dpi = Convert.ToDouble(camConfig["TargetDPI"], CultureInfo.InvariantCulture);
                     }
                     textDPI.Text = videoProperty.dpi.ToString();
                     LightDXDLL.SetTargetDPI(hldxPtr, (float)videoProperty.dpi);
@@ -567,8 +568,8 @@ namespace PelroLor
                         string[] splits = camConfig[string.Format("PerspectivePoint{0}", i + 1)].Split(',');
                         if (splits.Length >= 2)
                         {
-                            videoProperty.pointsPerspective[i].X = Convert.ToDouble(splits[0]);
-                            videoProperty.pointsPerspective[i].Y = Convert.ToDouble(splits[1]);
+                            videoProperty.pointsPerspective[i].X = Convert.ToDouble(splits[0], CultureInfo.InvariantCulture);
+                            videoProperty.pointsPerspective[i].Y = Convert.ToDouble(splits[1], CultureInfo.InvariantCulture);
                         }
                     }
                     LightDXDLL.AD_SetPerspectiveTransformParam(hldxPtr, (float)videoProperty.pointsPerspective[0].X, (float)videoProperty.pointsPerspective[0].Y, (float)videoProperty.pointsPerspective[1].X, (float)videoProperty.pointsPerspective[1].Y, (float)videoProperty.pointsPerspective[2].X, (float)videoProperty.pointsPerspective[2].Y, (float)videoProperty.pointsPerspective[3].X, (float)videoProperty.pointsPerspective[3].Y);

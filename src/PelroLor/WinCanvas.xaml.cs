@@ -368,8 +368,8 @@ namespace PelroLor
                 shiftX = (opRect.Width > this.Width) ? ((opRect.Width - this.Width) / 2) : 0;
                 shiftY = (opRect.Height > this.Height) ? ((opRect.Height - this.Height) / 2) : 0;
 
-                shift.X = (MaskRect.Width == 0) ? 0 : (-((shiftX * 2 * MaskRect.X) / (1 - MaskRect.Width)) + shiftX);
-                shift.Y = (MaskRect.Height == 0) ? 0 : (-((shiftY * 2 * MaskRect.Y) / (1 - MaskRect.Height)) + shiftY);
+                shift.X = (MaskRect.Width == 0 || MaskRect.Width == 1) ? 0 : (-((shiftX * 2 * MaskRect.X) / (1 - MaskRect.Width)) + shiftX);
+                shift.Y = (MaskRect.Height == 0 || MaskRect.Height == 1) ? 0 : (-((shiftY * 2 * MaskRect.Y) / (1 - MaskRect.Height)) + shiftY);
 
                 LightDXDLL.AD_ANNOTATE_SetShift(hldxPtr, shift.X * sDPI_x, shift.Y * sDPI_y);
             }

@@ -102,6 +102,7 @@ namespace PelroLor
                                     worker.ReportProgress((int)((double)offset / data.Length * 100d), counter);
                                 }
                             }
+                            using (request.GetResponse()) { } // the server's answer to the stored file; its error throws here
                         }
                         uploaded++;
                         counter = multiple ? string.Format("{0}/{1}", uploaded, fullnames.Count()) : string.Empty;

@@ -1,6 +1,7 @@
 namespace PelroLor
 {
     using System;
+    using System.Globalization;
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Diagnostics.CodeAnalysis;
@@ -228,7 +229,7 @@ namespace PelroLor
                 var tmpThresholdH = Convert.ToInt16(camConfig["ThresholdH"]);
                 var tmpShadowX = Convert.ToInt16(camConfig["ShadowX"]);
                 var tmpShadowY = Convert.ToInt16(camConfig["ShadowY"]);
-                var tmpClenRate = Convert.ToSingle(camConfig["ClenRate"]);
+                var tmpClenRate = Convert.ToSingle(camConfig["ClenRate"], CultureInfo.InvariantCulture);
                 sliderThreshold.Value1 = tmpThresholdL;
                 sliderThreshold.Value2 = tmpThresholdH;
                 sliderShadowY.Value = tmpShadowY;
@@ -248,8 +249,8 @@ namespace PelroLor
             {
                 videoProperty.dpiMode = Convert.ToInt16(App.ConfigMain["DpiMode"]);
                 AD_SetDPIMode(hldxPtr, videoProperty.dpiMode);
-                videoProperty.fov.Width = Convert.ToDouble(camConfig["FOV_X"]);
-                videoProperty.fov.Height = Convert.ToDouble(camConfig["FOV_Y"]);
+                videoProperty.fov.Width = Convert.ToDouble(camConfig["FOV_X"], CultureInfo.InvariantCulture);
+                videoProperty.fov.Height = Convert.ToDouble(camConfig["FOV_Y"], CultureInfo.InvariantCulture);
                 if (videoProperty.fov.Height != 0 && videoProperty.fov.Width != 0)
                 {
                     videoProperty.SetFOV(videoProperty.fov.Width, videoProperty.fov.Height);
@@ -263,7 +264,7 @@ namespace PelroLor
             try
             {
                 if (camConfig["TargetDPI"] != string.Empty)
-                    videoProperty.dpi = Convert.ToDouble(camConfig["TargetDPI"]);
+                    videoProperty.dpi = Convert.ToDouble(camConfig["TargetDPI"], CultureInfo.InvariantCulture);
                 else
                     videoProperty.dpi = videoProperty.srcDpi;
                 textDPI.Text = videoProperty.dpi.ToString();
@@ -493,26 +494,26 @@ namespace PelroLor
                 {
                     cm.HS_Enabled = !camConfig["HisStretch_Enable"].Equals("0");
                     cm.HS_Mode = Convert.ToInt16(camConfig["HisStretch_Mode"]);
-                    cm.SharpScaleStill = Convert.ToSingle(camConfig["SharpScaleStill"]);
+                    cm.SharpScaleStill = Convert.ToSingle(camConfig["SharpScaleStill"], CultureInfo.InvariantCulture);
                     cm.SharpStill = Convert.ToInt16(camConfig["SharpStill"]);
                     cm.Smooth = Convert.ToInt16(camConfig["SmoothStill"]);
-                    cm.SmoothSigma = Convert.ToSingle(camConfig["SmoothSigmaStill"]);
-                    cm.HS_StaticLow = Convert.ToSingle(camConfig["HisStretch_StaticLow"]);
-                    cm.HS_StaticHi = Convert.ToSingle(camConfig["HisStretch_StaticHigh"]);
-                    cm.HS_DynamicLow = Convert.ToSingle(camConfig["HisStretch_DynamicLow"]);
-                    cm.HS_DynamicHi = Convert.ToSingle(camConfig["HisStretch_DynamicHigh"]);
+                    cm.SmoothSigma = Convert.ToSingle(camConfig["SmoothSigmaStill"], CultureInfo.InvariantCulture);
+                    cm.HS_StaticLow = Convert.ToSingle(camConfig["HisStretch_StaticLow"], CultureInfo.InvariantCulture);
+                    cm.HS_StaticHi = Convert.ToSingle(camConfig["HisStretch_StaticHigh"], CultureInfo.InvariantCulture);
+                    cm.HS_DynamicLow = Convert.ToSingle(camConfig["HisStretch_DynamicLow"], CultureInfo.InvariantCulture);
+                    cm.HS_DynamicHi = Convert.ToSingle(camConfig["HisStretch_DynamicHigh"], CultureInfo.InvariantCulture);
                 }
                 Model.CmProp[0].HS_Enabled = !camConfig["HisStretch_Enable_Binary"].Equals("0");
                 Model.CmProp[0].HS_Mode = Convert.ToInt16(camConfig["HisStretch_Mode_Binary"]);
-                Model.CmProp[0].SharpScaleStill = Convert.ToSingle(camConfig["SharpScaleStill_Binary"]);
+                Model.CmProp[0].SharpScaleStill = Convert.ToSingle(camConfig["SharpScaleStill_Binary"], CultureInfo.InvariantCulture);
                 Model.CmProp[0].SharpStill = Convert.ToInt16(camConfig["SharpStill_Binary"]);
                 Model.CmProp[1].HS_Enabled = !camConfig["HisStretch_Enable_Color"].Equals("0");
                 Model.CmProp[1].HS_Mode = Convert.ToInt16(camConfig["HisStretch_Mode_Color"]);
-                Model.CmProp[1].SharpScaleStill = Convert.ToSingle(camConfig["SharpScaleStill_Color"]);
+                Model.CmProp[1].SharpScaleStill = Convert.ToSingle(camConfig["SharpScaleStill_Color"], CultureInfo.InvariantCulture);
                 Model.CmProp[1].SharpStill = Convert.ToInt16(camConfig["SharpStill_Color"]);
                 Model.CmProp[5].HS_Enabled = !camConfig["HisStretch_Enable_Gray"].Equals("0");
                 Model.CmProp[5].HS_Mode = Convert.ToInt16(camConfig["HisStretch_Mode_Gray"]);
-                Model.CmProp[5].SharpScaleStill = Convert.ToSingle(camConfig["SharpScaleStill_Gray"]);
+                Model.CmProp[5].SharpScaleStill = Convert.ToSingle(camConfig["SharpScaleStill_Gray"], CultureInfo.InvariantCulture);
                 Model.CmProp[5].SharpStill = Convert.ToInt16(camConfig["SharpStill_Gray"]);
             }
             catch (Exception ex)

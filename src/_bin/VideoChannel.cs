@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
@@ -264,7 +265,7 @@ namespace PelroLor
             config["BookRemoveLine"] = this.Model.MBook.IsRemoveCLine ? "1" : "0";
             config["BookLineWidth"] = this.Model.MBook.CLineWidth.ToString();
             config["BookCCurveMode"] = this.Model.MBook.CCurveMode.ToString();
-            config["BookDist"] = this.Model.MBook.FingerDist.ToString("0.00");
+            config["BookDist"] = this.Model.MBook.FingerDist.ToString("0.00", CultureInfo.InvariantCulture);
             config["BookRed"] = this.Model.MBook.FingerRed.ToString();
             config["BookBlue"] = this.Model.MBook.FingerBlue.ToString();
             config["BookRange"] = this.Model.MBook.FingerRange.ToString();

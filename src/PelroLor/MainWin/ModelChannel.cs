@@ -74,6 +74,7 @@ namespace PelroLor {
                 OnPropertyChanged("OpMode");
                 OnPropertyChanged("IsBriefing");
                 OnPropertyChanged("IsDocument");
+                OnPropertyChanged("IsBriefingAndPerspective");
             }
         }
         private int opMode = 0;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Drawing.Imaging;
 using System.Windows;
 using System.Windows.Media;
@@ -17,26 +18,26 @@ namespace PelroLor
                 int Saturation =
                     Convert.ToInt16(camConfig["Saturation"]);
                 float Contrast =
-                    Convert.ToSingle(camConfig["Contrast"]);
+                    Convert.ToSingle(camConfig["Contrast"], CultureInfo.InvariantCulture);
                 int Gain = Convert.ToInt16(camConfig["Gain"]);
                 float Gamma =
-                    Convert.ToSingle(camConfig["Gamma"]);
+                    Convert.ToSingle(camConfig["Gamma"], CultureInfo.InvariantCulture);
                 int Sharp =
                     Convert.ToInt16(camConfig["Sharp"]);
                 float SharpScale =
-                    Convert.ToSingle(camConfig["SharpScale"]);
+                    Convert.ToSingle(camConfig["SharpScale"], CultureInfo.InvariantCulture);
                 int SharpStill =
                     Convert.ToInt16(camConfig["SharpStill"]);
                 float SharpScaleStill =
-                    Convert.ToSingle(camConfig["SharpScaleStill"]);
+                    Convert.ToSingle(camConfig["SharpScaleStill"], CultureInfo.InvariantCulture);
                 int Smooth =
                     Convert.ToInt16(camConfig["Smooth"]);
                 float SmoothSigma =
-                    Convert.ToSingle(camConfig["SmoothSigma"]);
+                    Convert.ToSingle(camConfig["SmoothSigma"], CultureInfo.InvariantCulture);
                 int SmoothStill =
                     Convert.ToInt16(camConfig["SmoothStill"]);
                 float SmoothSigmaStill =
-                    Convert.ToSingle(camConfig["SmoothSigmaStill"]);
+                    Convert.ToSingle(camConfig["SmoothSigmaStill"], CultureInfo.InvariantCulture);
                 bool ColorCorrection =
                     Convert.ToInt16(camConfig["ColorCorrection"]) == 1;
                 string lookupTable = camConfig["LookupTable"];
@@ -90,13 +91,13 @@ namespace PelroLor
                 int HisStretch_Mode =
                     Convert.ToInt16(camConfig["HisStretch_Mode"]);
                 double HisStretch_StaticLow =
-                    Convert.ToDouble(camConfig["HisStretch_StaticLow"]);
+                    Convert.ToDouble(camConfig["HisStretch_StaticLow"], CultureInfo.InvariantCulture);
                 double HisStretch_StaticHigh =
-                    Convert.ToDouble(camConfig["HisStretch_StaticHigh"]);
+                    Convert.ToDouble(camConfig["HisStretch_StaticHigh"], CultureInfo.InvariantCulture);
                 double HisStretch_DynamicLow =
-                    Convert.ToDouble(camConfig["HisStretch_DynamicLow"]);
+                    Convert.ToDouble(camConfig["HisStretch_DynamicLow"], CultureInfo.InvariantCulture);
                 double HisStretch_DynamicHigh =
-                    Convert.ToDouble(camConfig["HisStretch_DynamicHigh"]);
+                    Convert.ToDouble(camConfig["HisStretch_DynamicHigh"], CultureInfo.InvariantCulture);
                 LightDXDLL.AD_SetAdvancedCamCtrlMode(this.hldxPtr, (int)this.videoProperty.adMode, 1);
                 LightDXDLL.AD_SetAdvancedCamCtrlMode08Param(this.hldxPtr, !HisStretch_Enable ? 0 : HisStretch_Mode,
                     HisStretch_DynamicLow,
@@ -114,9 +115,9 @@ namespace PelroLor
                     if (strArray.Length >= 2)
                     {
                         this.videoProperty.pointsPerspective[index].X =
-                            Convert.ToDouble(strArray[0]);
+                            Convert.ToDouble(strArray[0], CultureInfo.InvariantCulture);
                         this.videoProperty.pointsPerspective[index].Y =
-                            Convert.ToDouble(strArray[1]);
+                            Convert.ToDouble(strArray[1], CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -435,7 +436,7 @@ namespace PelroLor
                 this.camConfig["NICAP_AEC"] = flag1 ? "1" : "0";
                 this.camConfig["NICAP_AGC"] = flag2 ? "1" : "0";
                 this.camConfig["NICAP_Exposure"] = num7.ToString();
-                this.camConfig["NICAP_Gain"] = $"{num8:0.00}";
+                this.camConfig["NICAP_Gain"] = num8.ToString("0.00", CultureInfo.InvariantCulture);
             }
             catch
             {
@@ -504,7 +505,7 @@ namespace PelroLor
 
                 if (!string.IsNullOrEmpty(this.camConfig["NICAP_Gain"]) && !LightDXDLL.GetAGC(this.hldxPtr))
                 {
-                    double num = Convert.ToDouble(this.camConfig["NICAP_Gain"]);
+                    double num = Convert.ToDouble(this.camConfig["NICAP_Gain"], CultureInfo.InvariantCulture);
                     LightDXDLL.SetGain(this.hldxPtr, num);
                 }
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -57,13 +58,13 @@ namespace PelroLor {
             camConfig["Enhance"] = bEnhanceEnable == false ? "0" : "1";
             camConfig["Hue"] = iHue.ToString();
             camConfig["Saturation"] = iSaturation.ToString();
-            camConfig["Contrast"] = String.Format("{0:0.00}", iContrast);
+            camConfig["Contrast"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", iContrast);
             camConfig["Gain"] = iGain.ToString();
-            camConfig["Gamma"] = String.Format("{0:0.00}", iGamma);
+            camConfig["Gamma"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", iGamma);
             camConfig["Sharp"] = iSharp.ToString();
-            camConfig["SharpScale"] = String.Format("{0:0.00}", fSharpScale);
+            camConfig["SharpScale"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", fSharpScale);
             camConfig["Smooth"] = iSmoothSource.ToString();
-            camConfig["SmoothSigma"] = String.Format("{0:0.00}", fSigma);
+            camConfig["SmoothSigma"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", fSigma);
 
             System.Text.StringBuilder sb = new System.Text.StringBuilder(2048);
             for (int i = 0; i < bLookupTable.Length; i++) {
@@ -88,9 +89,9 @@ namespace PelroLor {
                 ref iSigmaStill);
 
             camConfig["SharpStill"] = iSharpStill.ToString();
-            camConfig["SharpScaleStill"] = String.Format("{0:0.00}", iSharpScaleStill);
+            camConfig["SharpScaleStill"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", iSharpScaleStill);
             camConfig["SmoothStill"] = iSmoothStill.ToString();
-            camConfig["SmoothSigmaStill"] = String.Format("{0:0.00}", iSigmaStill);
+            camConfig["SmoothSigmaStill"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", iSigmaStill);
 
             //
             // Bilateral and Median Filter
@@ -128,8 +129,8 @@ namespace PelroLor {
             camConfig["DPI"] = String.Format("{0:0}", videoProperty.srcDpi);
             camConfig["TargetDPI"] = String.Format("{0:0}", videoProperty.dpi);
             camConfig["DpiMode"] = videoProperty.dpiMode.ToString();
-            camConfig["FOV_X"] = videoProperty.fov.Width.ToString();
-            camConfig["FOV_Y"] = videoProperty.fov.Height.ToString();
+            camConfig["FOV_X"] = videoProperty.fov.Width.ToString(CultureInfo.InvariantCulture);
+            camConfig["FOV_Y"] = videoProperty.fov.Height.ToString(CultureInfo.InvariantCulture);
 
             //
             // Binarization
@@ -139,7 +140,7 @@ namespace PelroLor {
             camConfig["ThresholdH"] = String.Format("{0:0}", sliderThreshold.Value2);
             camConfig["ShadowX"] = String.Format("{0:0}", sliderShadowX.Value);
             camConfig["ShadowY"] = String.Format("{0:0}", sliderShadowY.Value);
-            camConfig["ClenRate"] = String.Format("{0:0.00}", sliderClenRate.Value);
+            camConfig["ClenRate"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", sliderClenRate.Value);
 
             //
             // JPEG Quality
@@ -160,12 +161,12 @@ namespace PelroLor {
                 camConfig["PerspectiveEnable"] = checkPerspective.IsChecked.Value ? "1" : "0";
             }
 
-            camConfig["PerspectivePoint1"] = string.Format("{0:0.000},{1:0.000}", videoProperty.pointsPerspective[0].X, videoProperty.pointsPerspective[0].Y);
-            camConfig["PerspectivePoint2"] = string.Format("{0:0.000},{1:0.000}", videoProperty.pointsPerspective[1].X, videoProperty.pointsPerspective[1].Y);
-            camConfig["PerspectivePoint3"] = string.Format("{0:0.000},{1:0.000}", videoProperty.pointsPerspective[2].X, videoProperty.pointsPerspective[2].Y);
-            camConfig["PerspectivePoint4"] = string.Format("{0:0.000},{1:0.000}", videoProperty.pointsPerspective[3].X, videoProperty.pointsPerspective[3].Y);
+            camConfig["PerspectivePoint1"] = string.Format(CultureInfo.InvariantCulture, "{0:0.000},{1:0.000}", videoProperty.pointsPerspective[0].X, videoProperty.pointsPerspective[0].Y);
+            camConfig["PerspectivePoint2"] = string.Format(CultureInfo.InvariantCulture, "{0:0.000},{1:0.000}", videoProperty.pointsPerspective[1].X, videoProperty.pointsPerspective[1].Y);
+            camConfig["PerspectivePoint3"] = string.Format(CultureInfo.InvariantCulture, "{0:0.000},{1:0.000}", videoProperty.pointsPerspective[2].X, videoProperty.pointsPerspective[2].Y);
+            camConfig["PerspectivePoint4"] = string.Format(CultureInfo.InvariantCulture, "{0:0.000},{1:0.000}", videoProperty.pointsPerspective[3].X, videoProperty.pointsPerspective[3].Y);
             LightDXDLL.AD_GetPostPerspectiveTransformParam(hldxPtr, ref fPerspectiveA, ref fPerspectiveB);
-            camConfig["PerspectiveLambda"] = string.Format("{0:0.00},{1:0.00}", fPerspectiveA, fPerspectiveB);
+            camConfig["PerspectiveLambda"] = string.Format(CultureInfo.InvariantCulture, "{0:0.00},{1:0.00}", fPerspectiveA, fPerspectiveB);
 
             //
             // Post Process Mode
@@ -358,7 +359,7 @@ namespace PelroLor {
                 Model.MBook.IsRemoveCLine = (cfg["BookRemoveLine"] == "0") ? false : true;
                 Model.MBook.CLineWidth = Convert.ToInt16(cfg["BookLineWidth"]);
                 Model.MBook.CCurveMode = Convert.ToInt16(cfg["BookCCurveMode"]);
-                Model.MBook.FingerDist = Convert.ToDouble(cfg["BookDist"]);
+                Model.MBook.FingerDist = Convert.ToDouble(cfg["BookDist"], CultureInfo.InvariantCulture);
                 Model.MBook.FingerRed = Convert.ToInt16(cfg["BookRed"]);
                 Model.MBook.FingerBlue = Convert.ToInt16(cfg["BookBlue"]);
                 Model.MBook.FingerRange = Convert.ToInt16(cfg["BookRange"]);

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace PelroLor
 {
@@ -72,8 +73,7 @@ namespace PelroLor
                 minValue = value;
                 if (maxValue - minValue <= 0)
                 {
-                    maxValue = 1;
-                    minValue = 0;
+                    maxValue = minValue + 1; // keep the minimum; MaxValue is set after it
                 }
             }
         }
@@ -84,7 +84,7 @@ namespace PelroLor
             set
             {
                 step = value;
-                string[] steps = value.ToString().Split('.');
+                string[] steps = value.ToString("0.##########", CultureInfo.InvariantCulture).Split('.');
                 if (steps.Length > 1)
                 {
                     StringBuilder sb = new StringBuilder(1024);
@@ -183,8 +183,8 @@ namespace PelroLor
         }
         private void bar_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            Canvas.SetLeft(brick1, sliderValue1 / (maxValue - minValue) * e.NewSize.Width - shift);
-            Canvas.SetLeft(brick2, sliderValue2 / (maxValue - minValue) * e.NewSize.Width - shift);
+            Canvas.SetLeft(brick1, (sliderValue1 - minValue) / (maxValue - minValue) * e.NewSize.Width - shift);
+            Canvas.SetLeft(brick2, (sliderValue2 - minValue) / (maxValue - minValue) * e.NewSize.Width - shift);
         }
         private void textBox1_LostFocus(object sender, RoutedEventArgs e)
         {
@@ -229,14 +229,14 @@ namespace PelroLor
 
         private double ConvertToBarValue(double value)
         {
-            return value / (maxValue - minValue) * bar.ActualWidth - shift;
+            return (value - minValue) / (maxValue - minValue) * bar.ActualWidth - shift;
         }
         private double ConvertToValue(double value)
         {
             double val = value + shift;
             if (bar.ActualWidth != 0)
             {
-                val = val / bar.ActualWidth * (maxValue - minValue);
+                val = val / bar.ActualWidth * (maxValue - minValue) + minValue;
             }
             return val;
         }
