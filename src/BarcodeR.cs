@@ -239,7 +239,7 @@ namespace PelroLor
         private static extern int fGetBarcodePageNo(IntPtr hReader, int nIndex);
 
         [DllImport("BarcodeR.dll")]
-        private static extern string fConvertUPCEToEAN13(IntPtr hReader, string sUPCE);
+        private static extern IntPtr fConvertUPCEToEAN13(IntPtr hReader, string sUPCE);
 
         public struct BITMAPINFOHEADER
         {
@@ -829,7 +829,7 @@ namespace PelroLor
 
         public string ConvertUPCEToEAN13(string sUPCE)
         {
-            return fConvertUPCEToEAN13(m_hReader, sUPCE);
+            return Marshal.PtrToStringAnsi(fConvertUPCEToEAN13(m_hReader, sUPCE)); // the buffer stays the reader's
         }
 
         public string GetBarcodeTypeStr(int Code)

@@ -388,11 +388,13 @@ namespace PelroLor
 					imcName = Path.Combine(ticket.Folder, imcName);
 					i++;
 				}
-				ImageTool.Encryption(file, imcName, ticket.Password); // 加密影像檔 *.imc
-				ticket.Count++;
-				if (ticket.IsDeleteFiles)
+				if (ImageTool.Encryption(file, imcName, ticket.Password) == true) // 加密影像檔 *.imc
 				{
-					File.Delete(file); // 刪除來源影像檔
+					ticket.Count++;
+					if (ticket.IsDeleteFiles)
+					{
+						File.Delete(file); // 刪除來源影像檔
+					}
 				}
 				ProgressPercentage += ProgressStep;
 				workerEncryption.ReportProgress((int)(ProgressPercentage * 100));
@@ -406,6 +408,12 @@ namespace PelroLor
 		private void workerEncryption_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			// 安全機制界面的設定: 影像檔已經沒有 加密面板可以進行操作
+			if (e.Error != null) // 背景工作失敗 (例如來源檔無法刪除)
+			{
+				IsSecurityWorking = false;
+				SecurityMsg = e.Error.Message;
+				return;
+			}
 			TicketSecurity ticket = (TicketSecurity)e.Result;
 			IsSecurityWorking = false;
 			ImageFiles = null;
@@ -473,6 +481,12 @@ namespace PelroLor
 		private void workerDecryption_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			// 安全機制界面的設定: 影像檔已經沒有 加密面板可以進行操作
+			if (e.Error != null) // 背景工作失敗 (例如來源檔無法刪除)
+			{
+				IsSecurityWorking = false;
+				SecurityMsg = e.Error.Message;
+				return;
+			}
 			TicketSecurity ticket = (TicketSecurity)e.Result;
 			IsSecurityWorking = false;
 			ImcFiles = null;

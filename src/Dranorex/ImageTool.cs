@@ -321,14 +321,21 @@ namespace PelroLor
 		/// </summary>
 		/// <param name="fileNames">파일 경로 리스트.</param>
 		/// <param name="isHor">수평 여부.( True : 수평, False : 수직 )</param>
-		public static void MergeImage(string[] fileNames, bool isHor)
+		/// <returns>결합된 이미지.</returns>
+		public static System.Drawing.Image MergeImage(string[] fileNames, bool isHor)
 		{
 			System.Drawing.Image[] imageArray = new System.Drawing.Image[fileNames.Length];
 			for(int i = 0; i < imageArray.Length; i++)
 				imageArray[i] = System.Drawing.Image.FromFile(fileNames[i]);
+			System.Drawing.Image[] loaded = (System.Drawing.Image[])imageArray.Clone();
 
 			// 입력 이미지들을 결합한다. 결과는 첫번째 이미지에 저장됨 
 			MergeImage(imageArray, isHor);
+
+			// 불러온 이미지를 해제한다 (파일 잠금 해제)
+			foreach(System.Drawing.Image img in loaded)
+				img.Dispose();
+			return imageArray[0];
 		}
 
 		/// <summary>
@@ -814,7 +821,7 @@ namespace PelroLor
 		/// <param name="filename">파일 경로.</param>
 		/// <param name="outFile">출력 경로.</param>
 		/// <param name="key">암호화 키 값.</param>
-		public static void Encryption(string filename, string outFile, string key)
+		public static bool Encryption(string filename, string outFile, string key)
 		{
 			try
 			{
@@ -879,10 +886,12 @@ namespace PelroLor
 						cfs.Write(bytesOut, 0, bytesOut.Length);
 					}
 				}
+				return true;
 			}
 			catch(Exception ex)
 			{
 				MessageBox.Show(ex.Message);
+				return false;
 			}
 		}
 

@@ -16,6 +16,7 @@ namespace PelroLor
             itemMode = (byte)(3);
             this.drawAttributes = new System.Windows.Ink.DrawingAttributes();
             this.drawAttributes.Color = color;
+            this.colorPen = color;
             inkMode = value;
             this.penType = 0;
         }

@@ -598,7 +598,7 @@ namespace PelroLor
                     int index = -1;
                     foreach (string path in drop)
                     {
-                        string ext = System.IO.Path.GetExtension(path);
+                        string ext = System.IO.Path.GetExtension(path).ToLowerInvariant();
                         string[] ValidTypes = { ".jpg", ".jpeg", ".bmp", ".tiff", ".tif", ".png", ".gif" };
                         if (ValidTypes.Contains(ext))
                         {
@@ -612,7 +612,7 @@ namespace PelroLor
                     if (ImageHost.selected >= 0)
                     {
                         string path = drop[0];
-                        string ext = System.IO.Path.GetExtension(path);
+                        string ext = System.IO.Path.GetExtension(path).ToLowerInvariant();
                         string[] ValidTypes = { ".jpg", ".jpeg", ".bmp", ".tiff", ".tif", ".png", ".gif" };
                         if (ValidTypes.Contains(ext))
                         {

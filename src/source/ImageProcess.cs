@@ -26,7 +26,7 @@ namespace PelroLor
 
             //Negate each color value in each pixel. (42 -> 213)
             //This gives the negative color, but the alpha value ruins everything.
-            if (newImage.Format == PixelFormats.Pbgra32)
+            if (newImage.Format == PixelFormats.Pbgra32 || newImage.Format == PixelFormats.Bgra32)
                 for (int pixel = 0; pixel < bits.Length; pixel += 4)
                 {
                     //Alpha should be ignored.

@@ -195,8 +195,8 @@ namespace PelroLor
                         size.Height = inkCanvas.Height;
                     }
 
-                    // キャンバスをイメージ化
-                    if (angle != 0 && angle != 180)
+                    // キャンバスをイメージ化 (背景画像のサイズは回転前なので入れ替える; inkCanvas のサイズは回転済み)
+                    if (imgBack.ImageSource != null && angle != 0 && angle != 180)
                     {
                         double temp = size.Width;
                         size.Width = size.Height;
@@ -328,8 +328,9 @@ namespace PelroLor
             RenderTargetBitmap imgSource;
             if (imgBack.ImageSource != null)
             {
-                imgSource = new RenderTargetBitmap(((BitmapSource)imgBack.ImageSource).PixelWidth,
-                                                   ((BitmapSource)imgBack.ImageSource).PixelHeight,
+                bool turned = angle != 0 && angle != 180; // 90°/270° 回転なら幅と高さを入れ替える (保存時と同じ)
+                imgSource = new RenderTargetBitmap(turned ? ((BitmapSource)imgBack.ImageSource).PixelHeight : ((BitmapSource)imgBack.ImageSource).PixelWidth,
+                                                   turned ? ((BitmapSource)imgBack.ImageSource).PixelWidth : ((BitmapSource)imgBack.ImageSource).PixelHeight,
                                                    ((BitmapSource)imgBack.ImageSource).DpiX,
                                                    ((BitmapSource)imgBack.ImageSource).DpiY,
                                                    PixelFormats.Default);
