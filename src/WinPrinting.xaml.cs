@@ -55,12 +55,12 @@ namespace PelroLor
             foreach(PrintQueue pq in printerList)
             {
                 String printerName = pq.FullName;
-                if (defultPrinterName != null)
+                comboPrinter.Items.Add(printerName);
+                if (printerName == defultPrinterName)
                 {
                     comboPrinter.SelectedItem = defultPrinterName;
                     printDialog.PrintQueue = pq;
                 }
-                comboPrinter.Items.Add(printerName);
             }
             if (comboPrinter.SelectedItem == null)
             {
@@ -84,7 +84,7 @@ namespace PelroLor
 
         private void CreatePrinterList()
         {
-            EnumeratedPrintQueueTypes[] enumerattionFlags = { EnumeratedPrintQueueTypes.Local };
+            EnumeratedPrintQueueTypes[] enumerattionFlags = { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections };
             LocalPrintServer printServer = new LocalPrintServer();
             PrintQueueCollection printQueueCollection = printServer.GetPrintQueues(enumerattionFlags);
 
@@ -348,23 +348,23 @@ namespace PelroLor
                     tmp.PageOrientation = PageOrientation.Portrait;
                 }
             }
-            if (comboQuality.IsEnabled)
+            if (comboQuality.IsEnabled && comboQuality.SelectedItem != null)
             {
-                tmp.OutputQuality = (OutputQuality)comboQuality.SelectedItem;
+                tmp.PhotoPrintingIntent = (PhotoPrintingIntent)comboQuality.SelectedItem;
             }
-            if (comboPaper.IsEnabled)
+            if (comboPaper.IsEnabled && comboPaper.SelectedItem != null)
             {
                 tmp.PageMediaSize = (comboPaper.SelectedItem as ComboBoxItem).Tag as PageMediaSize;
             }
-            if (comboDPI.IsEnabled)
+            if (comboDPI.IsEnabled && comboDPI.SelectedItem != null)
             {
                 tmp.PageResolution = (comboDPI.SelectedItem as ComboBoxItem).Tag as PageResolution;
             }
-            if (comboNumPerPage.IsEnabled)
+            if (comboNumPerPage.IsEnabled && comboNumPerPage.SelectedItem != null) // 沒有符合的選項時保留原設定
             {
                 tmp.PagesPerSheet = (int)comboNumPerPage.SelectedItem;
             }
-            if (comboSheet.IsEnabled)
+            if (comboSheet.IsEnabled && comboSheet.SelectedItem != null)
             {
                 tmp.PagesPerSheetDirection = (PagesPerSheetDirection)comboSheet.SelectedItem;
             }

@@ -99,7 +99,7 @@ namespace PelroLor
 				item.Content = paper.PaperName;
 				item.Tag = paper;
 				comboPaper.Items.Add(item);
-				if (paper.PaperName == "A4")
+				if (paper.PaperName == "A4" || comboPaper.SelectedItem == null) // 沒有 A4 時用第一種紙張
 					comboPaper.SelectedItem = item;
 			}
 			comboPaper.SelectionChanged += combo_SelectionChanged;
