@@ -385,12 +385,11 @@ namespace PelroLor
             if (MemPtr == IntPtr.Zero) return null;
             BITMAPINFOHEADER info = (BITMAPINFOHEADER)Marshal.PtrToStructure(MemPtr, typeof(BITMAPINFOHEADER));
             //Get Height Width
-            int width = Math.Abs(info.biHeight); //Width is usually negative value
-            int height = Math.Abs(info.biWidth);
-            int pixelByte = (int)info.biBitCount / 8;
-            int pixelBit = (int)info.biBitCount;
-            int stride = (((height * pixelBit) + 7) / 8 + 3) & ~3;
-            int imageSize = stride * width;
+            int width = Math.Abs(info.biWidth);
+            int height = Math.Abs(info.biHeight); //Height is usually negative value
+            int pixelBit = info.biBitCount;
+            int stride = (((width * pixelBit) + 7) / 8 + 3) & ~3;
+            int imageSize = stride * height;
             //Get Palette
             int headerSize = info.GetSize();
             int colorLength = (pixelBit <= 8 ? (1 << pixelBit) : 0) << 2;
@@ -427,7 +426,7 @@ namespace PelroLor
                         pixel[i] = (byte)(255 - pixel[i]);
                     }
             }
-            BitmapSource source = BitmapSource.Create(height, width, info.biXPelsPerMeter / 100.0 * 2.54, info.biYPelsPerMeter / 100.0 * 2.54, format, null, pixel, stride);
+            BitmapSource source = BitmapSource.Create(width, height, info.biXPelsPerMeter / 100.0 * 2.54, info.biYPelsPerMeter / 100.0 * 2.54, format, null, pixel, stride);
             return source;
         }
         public static BitmapSource TakePictureH(IntPtr hldx, bool inverse = false)

@@ -44,14 +44,13 @@ namespace PelroLor
                 if (!string.IsNullOrEmpty(lookupTable))
                 {
                     string[] strArray = lookupTable.Split(',');
-                    int index1 = 0;
-                    for (int index2 = 0; index2 < strArray.Length && index1 < 256; ++index2)
+                    int tableIndex = 0;
+                    for (int i = 0; i < strArray.Length && tableIndex < 256; ++i)
                     {
-                        if (!string.IsNullOrEmpty(strArray[index2]))
+                        if (!string.IsNullOrEmpty(strArray[i]))
                         {
-                            byte num = Convert.ToByte(strArray[index2]);
-                            this.videoProperty.lookupTable[index1] = num;
-                            ++index1;
+                            this.videoProperty.lookupTable[tableIndex] = Convert.ToByte(strArray[i]);
+                            ++tableIndex;
                         }
                     }
                 }
@@ -111,7 +110,7 @@ namespace PelroLor
                 for (int index = 0; index < 4; ++index)
                 {
                     string[] strArray =
-                        this.camConfig[string.Format("PerspectivePoint{0}", (object)(index + 1))].Split(',');
+                        this.camConfig[string.Format("PerspectivePoint{0}", index + 1)].Split(',');
                     if (strArray.Length >= 2)
                     {
                         this.videoProperty.pointsPerspective[index].X =
@@ -130,10 +129,8 @@ namespace PelroLor
                     (float)this.videoProperty.pointsPerspective[2].Y,
                     (float)this.videoProperty.pointsPerspective[3].X,
                     (float)this.videoProperty.pointsPerspective[3].Y);
-                Point point = Point.Parse(this.camConfig["PerspectiveLambda"]);
-                var lambdaX = (float)point.X;
-                var lambdaY = (float)point.Y;
-                LightDXDLL.AD_SetPostPerspectiveTransformParam(this.hldxPtr, lambdaX, lambdaY);
+                Point lambda = Point.Parse(this.camConfig["PerspectiveLambda"]);
+                LightDXDLL.AD_SetPostPerspectiveTransformParam(this.hldxPtr, (float)lambda.X, (float)lambda.Y);
             }
             catch (Exception ex)
             {
@@ -417,26 +414,26 @@ namespace PelroLor
                 return;
             try
             {
-                int num1 = LightDXDLL.GetContrast(this.hldxPtr);
-                int num2 = LightDXDLL.GetAECLevel(this.hldxPtr);
-                int num3 = LightDXDLL.GetSharpnessLevel(this.hldxPtr);
-                int num4 = LightDXDLL.GetDeNoiseLevel(this.hldxPtr);
-                int num5 = LightDXDLL.GetBrightness(this.hldxPtr);
-                int num6 = LightDXDLL.GetSaturation(this.hldxPtr);
-                bool flag1 = LightDXDLL.GetAEC(this.hldxPtr);
-                bool flag2 = LightDXDLL.GetAGC(this.hldxPtr);
-                int num7 = LightDXDLL.GetExposure(this.hldxPtr);
-                double num8 = LightDXDLL.GetGain(this.hldxPtr);
-                this.camConfig["NICAP_Contrast"] = num1.ToString();
-                this.camConfig["NICAP_AECLevel"] = num2.ToString();
-                this.camConfig["NICAP_Sharpness"] = num3.ToString();
-                this.camConfig["NICAP_Denoise"] = num4.ToString();
-                this.camConfig["NICAP_Brightness"] = num5.ToString();
-                this.camConfig["NICAP_Saturation"] = num6.ToString();
-                this.camConfig["NICAP_AEC"] = flag1 ? "1" : "0";
-                this.camConfig["NICAP_AGC"] = flag2 ? "1" : "0";
-                this.camConfig["NICAP_Exposure"] = num7.ToString();
-                this.camConfig["NICAP_Gain"] = num8.ToString("0.00", CultureInfo.InvariantCulture);
+                int contrast = LightDXDLL.GetContrast(this.hldxPtr);
+                int aecLevel = LightDXDLL.GetAECLevel(this.hldxPtr);
+                int sharpness = LightDXDLL.GetSharpnessLevel(this.hldxPtr);
+                int denoise = LightDXDLL.GetDeNoiseLevel(this.hldxPtr);
+                int brightness = LightDXDLL.GetBrightness(this.hldxPtr);
+                int saturation = LightDXDLL.GetSaturation(this.hldxPtr);
+                bool aec = LightDXDLL.GetAEC(this.hldxPtr);
+                bool agc = LightDXDLL.GetAGC(this.hldxPtr);
+                int exposure = LightDXDLL.GetExposure(this.hldxPtr);
+                double gain = LightDXDLL.GetGain(this.hldxPtr);
+                this.camConfig["NICAP_Contrast"] = contrast.ToString();
+                this.camConfig["NICAP_AECLevel"] = aecLevel.ToString();
+                this.camConfig["NICAP_Sharpness"] = sharpness.ToString();
+                this.camConfig["NICAP_Denoise"] = denoise.ToString();
+                this.camConfig["NICAP_Brightness"] = brightness.ToString();
+                this.camConfig["NICAP_Saturation"] = saturation.ToString();
+                this.camConfig["NICAP_AEC"] = aec ? "1" : "0";
+                this.camConfig["NICAP_AGC"] = agc ? "1" : "0";
+                this.camConfig["NICAP_Exposure"] = exposure.ToString();
+                this.camConfig["NICAP_Gain"] = gain.ToString("0.00", CultureInfo.InvariantCulture);
             }
             catch
             {
@@ -524,7 +521,7 @@ namespace PelroLor
 
         private void InitialWinCanvas()
         {
-            winCanvas.fitMode = ((int)this.videoProperty.fitMode).Equals(1) ? 2 : 3;
+            winCanvas.fitMode = this.videoProperty.fitMode == 1 ? LightDXDLL.fitMode.FIT : LightDXDLL.fitMode.FIT_TO_CANAVS;
             winCanvas.UpdateMask = new WinCanvas.UpdateRoi(this.UpdateRoi);
             this.borderHost.SizeChanged += new SizeChangedEventHandler(this.borderMask_SizeChanged);
             winCanvas.Width = this.borderHost.ActualWidth;
@@ -534,11 +531,11 @@ namespace PelroLor
             this.LocationChanged += new EventHandler(this.Window_LocationChanged);
             this.IsVisibleChanged += new DependencyPropertyChangedEventHandler(this.Window_IsVisibleChanged);
             winCanvas.SetHandle(this.hldxPtr);
-            winCanvas.Owner = (Window)this;
+            winCanvas.Owner = this;
             if (this.IsVisible)
             {
                 winCanvas.Show();
-                this.winScanBook.Owner = (Window)winCanvas;
+                this.winScanBook.Owner = winCanvas;
             }
 
             winCanvas.BrushColor1 = this.brush1.Color;
@@ -625,7 +622,7 @@ namespace PelroLor
             LightDXDLL.AD_ANNOTATE_SetScaling(this.hldxPtr, this.videoProperty.Scale, this.videoProperty.Scale);
             if (this.videoProperty.Scale <= 1.0)
             {
-                LightDXDLL.AD_ANNOTATE_SetFitMode(this.hldxPtr, (int)this.videoProperty.fitMode == 1 ? 2 : 3);
+                LightDXDLL.AD_ANNOTATE_SetFitMode(this.hldxPtr, this.videoProperty.fitMode == 1 ? LightDXDLL.fitMode.FIT : LightDXDLL.fitMode.FIT_TO_CANAVS);
             }
             else
             {
@@ -641,7 +638,7 @@ namespace PelroLor
             LightDXDLL.AD_ANNOTATE_SetScaling(this.hldxPtr, this.videoProperty.Scale, this.videoProperty.Scale);
             if (this.videoProperty.Scale == 1.0)
             {
-                LightDXDLL.AD_ANNOTATE_SetFitMode(this.hldxPtr, (int)this.videoProperty.fitMode == 1 ? 2 : 3);
+                LightDXDLL.AD_ANNOTATE_SetFitMode(this.hldxPtr, this.videoProperty.fitMode == 1 ? LightDXDLL.fitMode.FIT : LightDXDLL.fitMode.FIT_TO_CANAVS);
             }
             else
             {

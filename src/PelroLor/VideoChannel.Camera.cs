@@ -301,8 +301,7 @@ namespace PelroLor
             }
             try
             {
-                int jpgQ = Convert.ToInt16(camConfig["JpgQuality"]);
-                videoProperty.JpgQuality = jpgQ;
+                videoProperty.JpgQuality = Convert.ToInt16(camConfig["JpgQuality"]);
                 sliderJpgQ.Value = videoProperty.JpgQuality;
             }
             catch (Exception ex)
@@ -600,10 +599,10 @@ namespace PelroLor
             {
                 int deviceStatus = 0;
                 int countDown = 0;
-                AD_VideoLoopCommand(hldxPtr, 17, out deviceStatus);
-                while (deviceStatus != 0 && countDown < 10)
+                AD_VideoLoopCommand(hldxPtr, (int)EVideoLoopCommand.EGetGrabderIdle, out deviceStatus);
+                while (deviceStatus != (int)ECommandReturn.ECR_SUCCESS && countDown < 10)
                 {
-                    AD_VideoLoopCommand(hldxPtr, 17, out deviceStatus);
+                    AD_VideoLoopCommand(hldxPtr, (int)EVideoLoopCommand.EGetGrabderIdle, out deviceStatus);
                     Thread.Sleep(500);
                     countDown++;
                 }

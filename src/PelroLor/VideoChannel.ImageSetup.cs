@@ -49,7 +49,7 @@ namespace PelroLor
             {
                 sliderOpacity1.Value = Convert.ToDouble(textBoxOpacity1.Text);
             }
-            catch (FormatException fe)
+            catch (FormatException)
             {
                 System.Windows.MessageBox.Show("不正確的數字");
             }
@@ -103,8 +103,6 @@ namespace PelroLor
                 winScanBook.Width = wrect.Width;
                 winScanBook.Height = wrect.Height;
             }
-
-            ScanConfig sconfig = App.ConfigCam[this.index];
 
             //Enable/Disable buttons
             btnGrabBook.IsEnabled = false;
@@ -254,8 +252,7 @@ namespace PelroLor
         {
             try
             {
-                var interval = Convert.ToInt16(((System.Windows.Controls.RadioButton)sender).Tag);
-                GrabInterval = interval;
+                GrabInterval = Convert.ToInt16(((System.Windows.Controls.RadioButton)sender).Tag);
             }
             catch { }
         }
@@ -264,8 +261,7 @@ namespace PelroLor
         {
             try
             {
-                var interval = GrabInterval;
-                ((System.Windows.Controls.RadioButton)sender).Tag = interval;
+                ((System.Windows.Controls.RadioButton)sender).Tag = GrabInterval;
             }
             catch { }
         }
@@ -581,8 +577,7 @@ namespace PelroLor
 
                 try
                 {
-                    int jpgQ = Convert.ToInt16(camConfig["JpgQuality"]);
-                    videoProperty.JpgQuality = jpgQ;
+                    videoProperty.JpgQuality = Convert.ToInt16(camConfig["JpgQuality"]);
                     sliderJpgQ.Value = videoProperty.JpgQuality;
                 }
                 catch (Exception ex)
@@ -631,7 +626,7 @@ namespace PelroLor
         {
             videoProperty.fitMode = 1;
             videoProperty.Scale = 1d;
-            winCanvas.fitMode = videoProperty.fitMode == 1 ? 2 : 3;
+            winCanvas.fitMode = videoProperty.fitMode == 1 ? LightDXDLL.fitMode.FIT : LightDXDLL.fitMode.FIT_TO_CANAVS;
             //zoom reset since 2017/3/21
             winCanvas.Shift = new Point(0, 0);
             SetScaling();
@@ -641,7 +636,7 @@ namespace PelroLor
         {
             videoProperty.fitMode = 0;
             videoProperty.Scale = 1d;
-            winCanvas.fitMode = videoProperty.fitMode == 1 ? 2 : 3;
+            winCanvas.fitMode = videoProperty.fitMode == 1 ? LightDXDLL.fitMode.FIT : LightDXDLL.fitMode.FIT_TO_CANAVS;
             //zoom reset since 2017/3/21
             winCanvas.Shift = new Point(0, 0);
             SetScaling();

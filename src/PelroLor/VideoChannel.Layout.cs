@@ -67,7 +67,7 @@ namespace PelroLor
         internal ToggleButton btnDelete;
         internal System.Windows.Controls.Button btnDeleteAll;
         internal System.Windows.Controls.Label labelSelect;
-        internal ScrollViewer scroll3;
+        internal ScrollViewer scrollGallery;
         internal StackPanel panelGallery;
         internal ToggleButton btnDelete_v;
         internal System.Windows.Controls.Button btnDeleteAll_v;
@@ -124,7 +124,7 @@ namespace PelroLor
         internal System.Windows.Controls.CheckBox checkActivateViewer;
         internal System.Windows.Shapes.Rectangle btnDebug;
         internal SolidColorBrush btnDebug_Fill;
-        internal System.Windows.Controls.Label labeDebug;
+        internal System.Windows.Controls.Label labelDebug;
         internal System.Windows.Controls.ComboBox cbSnapshotKey;
         internal Grid panelImgPro;
         internal ToggleButton btnPerspectiveI;
@@ -179,7 +179,7 @@ namespace PelroLor
         internal ToggleButton btnAddCam;
         internal System.Windows.Controls.Button btnChangeCam;
         internal Border btnCamMode;
-        internal GradientStop mdoeStop1;
+        internal GradientStop modeStop1;
         internal System.Windows.Controls.Button btnRotateRight;
         internal System.Windows.Controls.Button btnRotateLeft;
         internal System.Windows.Controls.Button btnZoomIn;
@@ -318,7 +318,7 @@ namespace PelroLor
             btnDeleteAll = new System.Windows.Controls.Button();
             btnDeleteAll.Click += btnDeleteAll_Click;
             labelSelect = new System.Windows.Controls.Label();
-            scroll3 = new ScrollViewer();
+            scrollGallery = new ScrollViewer();
             panelGallery = new StackPanel();
             btnDelete_v = new ToggleButton();
             btnDelete_v.Checked += btnDelete_v_Checked;
@@ -407,7 +407,7 @@ namespace PelroLor
             btnDebug.MouseLeftButtonUp += btnDebug_MouseLeftButtonUp;
             btnDebug_Fill = new SolidColorBrush();
             btnDebug.Fill = btnDebug_Fill;
-            labeDebug = new System.Windows.Controls.Label();
+            labelDebug = new System.Windows.Controls.Label();
             cbSnapshotKey = new System.Windows.Controls.ComboBox();
 
             panelImgPro = new Grid();
@@ -523,7 +523,7 @@ namespace PelroLor
             btnCamMode = new Border();
             btnCamMode.MouseLeftButtonDown += btnCamMode_MouseLeftButtonDown;
             btnCamMode.MouseLeftButtonUp += btnCamMode_MouseLeftButtonUp;
-            mdoeStop1 = new GradientStop();
+            modeStop1 = new GradientStop();
             btnRotateRight = new System.Windows.Controls.Button();
             btnRotateRight.Click += btnRotateRight_Click;
             btnRotateLeft = new System.Windows.Controls.Button();
@@ -633,8 +633,8 @@ namespace PelroLor
             btnCamMode.BorderBrush = System.Windows.Media.Brushes.Gray;
             btnCamMode.Margin = new Thickness(2);
             LinearGradientBrush modeBrush = new LinearGradientBrush();
-            mdoeStop1.Color = System.Windows.Media.Colors.SteelBlue;
-            modeBrush.GradientStops.Add(mdoeStop1);
+            modeStop1.Color = System.Windows.Media.Colors.SteelBlue;
+            modeBrush.GradientStops.Add(modeStop1);
             modeBrush.GradientStops.Add(new GradientStop(System.Windows.Media.Colors.White, 1));
             btnCamMode.Background = modeBrush;
             for (int i = 0; i < 2; i++)
@@ -789,14 +789,14 @@ namespace PelroLor
 
             // 圖庫頁: 刪除工具, 照片與影片清單
             panelGallery.Orientation = Orientation.Horizontal;
-            scroll3.Content = panelGallery;
-            scroll3.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
-            scroll3.VerticalScrollBarVisibility = ScrollBarVisibility.Disabled;
-            scroll3.Height = 120;
+            scrollGallery.Content = panelGallery;
+            scrollGallery.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
+            scrollGallery.VerticalScrollBarVisibility = ScrollBarVisibility.Disabled;
+            scrollGallery.Height = 120;
             ScrollViewer scrollVideo = new ScrollViewer { Content = panelVideo, Height = 120, VerticalScrollBarVisibility = ScrollBarVisibility.Auto };
             tabGallery.Header = "Gallery";
             tabGallery.Content = Stack(Text("Pictures"), Row(Caption(btnDelete, "Select", "Select pictures to delete"), Caption(btnDeleteAll, "Delete", "Delete the selected or all pictures"), labelSelect),
-                scroll3, Text("Videos"), Row(Caption(btnDelete_v, "Select", "Select videos to delete"), Caption(btnDeleteAll_v, "Delete", "Delete the selected or all videos"), labelVideo),
+                scrollGallery, Text("Videos"), Row(Caption(btnDelete_v, "Select", "Select videos to delete"), Caption(btnDeleteAll_v, "Delete", "Delete the selected or all videos"), labelVideo),
                 scrollVideo);
 
             // 格式頁: 色彩模式與黑白調整, 檔案格式, 鏡像, 影像來源
@@ -834,7 +834,7 @@ namespace PelroLor
             Caption(checkActivateViewer, "Activate viewer", "Bring the viewer to the front").Visibility = Visibility.Collapsed;
             WrapPanel panelHotkey = Row(Text("Snapshot key"), cbSnapshotKey);
             Bind(panelHotkey, VisibilityProperty, "FunCustomHotkey", toVisibility);
-            Bind(labeDebug, ContentProperty, "MsgDebug");
+            Bind(labelDebug, ContentProperty, "MsgDebug");
 
             ToggleButton btnWatermark = Caption(new ToggleButton(), "Watermark", "Add the watermark");
             Bind(btnWatermark, ToggleButton.IsCheckedProperty, "IsWatermarkChecked");
@@ -889,7 +889,7 @@ namespace PelroLor
                     Row(Caption(btnParameter, "Parameters", "Camera parameters"), Caption(btnEnhance, "Enhance", "Image enhancement"), Caption(btnDefaultEnhance, "Default", "Default enhancement")),
                     Row(Caption(btnSaveParameter, "Save", "Save the parameters to a file"), Caption(btnLoadParameter, "Load", "Load the parameters from a file")),
                     Row(Caption(checkFit, "Fit", "Fit the video to the window"), Caption(checkFPS, "FPS", "Show the frame rate"), Caption(checkDAEC, "DAEC", "Dynamic exposure")),
-                    panelHotkey, panelImgPro, groupDeskew, groupMerge, groupRecognition, groupFtp, groupMultiDeskew, Row(btnDebug, labeDebug))
+                    panelHotkey, panelImgPro, groupDeskew, groupMerge, groupRecognition, groupFtp, groupMultiDeskew, Row(btnDebug, labelDebug))
             };
             Bind(tabFormat, VisibilityProperty, "IsOpenCtrl", toVisibility);
             Bind(tabAdvanced, VisibilityProperty, "IsOpenCtrl", toVisibility);

@@ -55,11 +55,11 @@ namespace PelroLor
                 // Test if video is available
                 int resultIdle = 0;
                 int testCount = 0;
-                LightDXDLL.AD_VideoLoopCommand(hldxPtr, 17, out resultIdle);
-                while (resultIdle != 0 && testCount < 10)
+                LightDXDLL.AD_VideoLoopCommand(hldxPtr, (int)EVideoLoopCommand.EGetGrabderIdle, out resultIdle);
+                while (resultIdle != (int)ECommandReturn.ECR_SUCCESS && testCount < 10)
                 {
                     Debug.WriteLine(string.Format("{0} Check #{1}: idle", DateTime.Now.ToString("HH:mm:ss"), testCount));
-                    LightDXDLL.AD_VideoLoopCommand(hldxPtr, 17, out resultIdle);
+                    LightDXDLL.AD_VideoLoopCommand(hldxPtr, (int)EVideoLoopCommand.EGetGrabderIdle, out resultIdle);
                     Thread.Sleep(500);
                     testCount++;
                 }
@@ -270,17 +270,17 @@ namespace PelroLor
         {
             int sharp_val = 0;
             float sharp_scale = 0f;
+            int smooth_val = 0;
+            float smooth_sigma = 0f;
             int hisAdv_mode = 0;
-            float hisAdv_slope = 0f;
-            int hisAdv_enable = 0;
             double hisAdvB_static_low = 0;
             double hisAdvB_static_high = 0;
             double hisAdv_dyn_low = 0;
             double hisAdv_dyn_high = 0;
 
-            LightDXDLL.AD_GetImageEnhanceStill(hldxPtr, ref sharp_val, ref sharp_scale, ref hisAdv_mode, ref hisAdv_slope);
+            LightDXDLL.AD_GetImageEnhanceStill(hldxPtr, ref sharp_val, ref sharp_scale, ref smooth_val, ref smooth_sigma);
             LightDXDLL.AD_GetAdvancedCamCtrlMode08Param(hldxPtr,
-                ref hisAdv_enable, ref hisAdv_dyn_low, ref hisAdv_dyn_high, ref hisAdvB_static_low, ref hisAdvB_static_high);
+                ref hisAdv_mode, ref hisAdv_dyn_low, ref hisAdv_dyn_high, ref hisAdvB_static_low, ref hisAdvB_static_high);
 
             switch (mode)
             {
@@ -288,20 +288,20 @@ namespace PelroLor
                 default:
                     camConfig["SharpStill_Color"] = string.Format("{0:0}", sharp_val);
                     camConfig["SharpScaleStill_Color"] = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", sharp_scale);
-                    camConfig["HisStretch_Enable_Color"] = hisAdv_enable == 0 ? "0" : "1";
-                    camConfig["HisStretch_Mode_Color"] = hisAdv_enable.ToString();
+                    camConfig["HisStretch_Enable_Color"] = hisAdv_mode == 0 ? "0" : "1";
+                    camConfig["HisStretch_Mode_Color"] = hisAdv_mode.ToString();
                     break;
                 case 1: // Gray
                     camConfig["SharpStill_Gray"] = string.Format("{0:0}", sharp_val);
                     camConfig["SharpScaleStill_Gray"] = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", sharp_scale);
-                    camConfig["HisStretch_Enable_Gray"] = hisAdv_enable == 0 ? "0" : "1";
-                    camConfig["HisStretch_Mode_Gray"] = hisAdv_enable.ToString();
+                    camConfig["HisStretch_Enable_Gray"] = hisAdv_mode == 0 ? "0" : "1";
+                    camConfig["HisStretch_Mode_Gray"] = hisAdv_mode.ToString();
                     break;
                 case 2: // Binary
                     camConfig["SharpStill_Binary"] = string.Format("{0:0}", sharp_val);
                     camConfig["SharpScaleStill_Binary"] = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", sharp_scale);
-                    camConfig["HisStretch_Enable_Binary"] = hisAdv_enable == 0 ? "0" : "1";
-                    camConfig["HisStretch_Mode_Binary"] = hisAdv_enable.ToString();
+                    camConfig["HisStretch_Enable_Binary"] = hisAdv_mode == 0 ? "0" : "1";
+                    camConfig["HisStretch_Mode_Binary"] = hisAdv_mode.ToString();
                     break;
             }
             camConfig["HisStretch_StaticLow"] = hisAdvB_static_low.ToString(CultureInfo.InvariantCulture);
@@ -338,16 +338,16 @@ namespace PelroLor
 
             int sharp_val = 0;
             float sharp_scale = 0f;
-            int hisAdv_mode = 0;
-            float hisAdv_slope = 0f;
+            int smooth_val = 0;
+            float smooth_sigma = 0f;
 
-            LightDXDLL.AD_GetImageEnhanceStill(hldxPtr, ref sharp_val, ref sharp_scale, ref hisAdv_mode, ref hisAdv_slope);
+            LightDXDLL.AD_GetImageEnhanceStill(hldxPtr, ref sharp_val, ref sharp_scale, ref smooth_val, ref smooth_sigma);
             sharp_val = System.Convert.ToInt16(camConfig[sharp_str]);
             sharp_scale = System.Convert.ToSingle(camConfig[scale_str], CultureInfo.InvariantCulture);
-            LightDXDLL.AD_SetImageEnhanceStill(hldxPtr, sharp_val, sharp_scale, hisAdv_mode, hisAdv_slope);
+            LightDXDLL.AD_SetImageEnhanceStill(hldxPtr, sharp_val, sharp_scale, smooth_val, smooth_sigma);
 
             bool isDAEC = Convert.ToInt16(camConfig[enable_str]) == 1;
-            int hisAdv_enable = Convert.ToInt16(camConfig[mode_str]);
+            int hisAdv_mode = Convert.ToInt16(camConfig[mode_str]);
             double hisAdvB_static_low = Convert.ToDouble(camConfig["HisStretch_StaticLow"], CultureInfo.InvariantCulture);
             double hisAdvB_static_high = Convert.ToDouble(camConfig["HisStretch_StaticHigh"], CultureInfo.InvariantCulture);
             double hisAdv_dyn_low = Convert.ToDouble(camConfig["HisStretch_DynamicLow"], CultureInfo.InvariantCulture);
@@ -355,7 +355,7 @@ namespace PelroLor
 
             videoProperty.adMode = videoProperty.SetAdCamCtrlMode(videoProperty.adMode, VideoProperty.AdCamCtrlMode.dynamicStretch, isDAEC);
             LightDXDLL.AD_SetAdvancedCamCtrlMode(hldxPtr, (int)videoProperty.adMode, 1);
-            LightDXDLL.AD_SetAdvancedCamCtrlMode08Param(hldxPtr, isDAEC ? hisAdv_enable : 0,
+            LightDXDLL.AD_SetAdvancedCamCtrlMode08Param(hldxPtr, isDAEC ? hisAdv_mode : 0,
                 hisAdv_dyn_low, hisAdv_dyn_high, hisAdvB_static_low, hisAdvB_static_high);            
         }
         #endregion
@@ -787,8 +787,7 @@ namespace PelroLor
 
                 if (Model.WMarkType == 0) // text
                 {
-                    string iparse = Model.ParseContent;
-                    FormattedText formattedText = new FormattedText(iparse,
+                    FormattedText formattedText = new FormattedText(Model.ParseContent,
                                         CultureInfo.GetCultureInfo(App.lang),
                                         FlowDirection.LeftToRight,
                                         new Typeface(Model.WMarkTxtFontFamily.Source), 32,

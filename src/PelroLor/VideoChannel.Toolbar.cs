@@ -29,7 +29,7 @@ namespace PelroLor
                         string filePath = GetNewFileName();
                         AddPhotoData(filePath, bitmapDS);
 
-                        scroll3.ScrollToRightEnd();
+                        scrollGallery.ScrollToRightEnd();
 
                         if (Model.FunAppendMac)
                         {
@@ -263,7 +263,7 @@ namespace PelroLor
                     }
 
                     RefreshLabelSelect();
-                    scroll3.ScrollToRightEnd();
+                    scrollGallery.ScrollToRightEnd();
 
                     if (grabAndView)
                     {
@@ -342,7 +342,7 @@ namespace PelroLor
                     data1.Select();
 
                     RefreshLabelSelect();
-                    scroll3.ScrollToRightEnd();
+                    scrollGallery.ScrollToRightEnd();
                 }
                 else if (grabAndView)
                 {
@@ -421,7 +421,7 @@ namespace PelroLor
                     data.Select();
 
                     RefreshLabelSelect();
-                    scroll3.ScrollToRightEnd();
+                    scrollGallery.ScrollToRightEnd();
 
                     // 檔案蓋上MAC
                     if (Model.FunAppendMac)
@@ -720,7 +720,7 @@ namespace PelroLor
             }
         }
 
-        public void FlipCan()
+        public void FlipCam()
         {
             LightDXDLL.AD_ANNOTATE_SetRotateFlipType(hldxPtr, videoProperty.nRotateIndex);
             LightDXDLL.AD_ANNOTATE_SetFitMode(hldxPtr, (int)ImageFitMode.OriginalRatioFillMax);

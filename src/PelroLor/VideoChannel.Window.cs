@@ -34,9 +34,9 @@ namespace PelroLor {
             bool bEnhanceEnable = false;
             int iHue = 0;
             int iSaturation = 64;
-            float iContrast = 1;
+            float fContrast = 1;
             int iGain = 0;
-            float iGamma = 1;
+            float fGamma = 1;
             int iSharp = 2;
             float fSharpScale = 0.25F;
             int iSmoothSource = 0;
@@ -46,9 +46,9 @@ namespace PelroLor {
                 ref bEnhanceEnable, 
                 ref iHue,
                 ref iSaturation,
-                ref iContrast,
+                ref fContrast,
                 ref iGain, 
-                ref iGamma, 
+                ref fGamma, 
                 ref iSharp, 
                 ref fSharpScale,
                 ref iSmoothSource,
@@ -58,9 +58,9 @@ namespace PelroLor {
             camConfig["Enhance"] = bEnhanceEnable == false ? "0" : "1";
             camConfig["Hue"] = iHue.ToString();
             camConfig["Saturation"] = iSaturation.ToString();
-            camConfig["Contrast"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", iContrast);
+            camConfig["Contrast"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", fContrast);
             camConfig["Gain"] = iGain.ToString();
-            camConfig["Gamma"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", iGamma);
+            camConfig["Gamma"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", fGamma);
             camConfig["Sharp"] = iSharp.ToString();
             camConfig["SharpScale"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", fSharpScale);
             camConfig["Smooth"] = iSmoothSource.ToString();
@@ -78,20 +78,20 @@ namespace PelroLor {
             //
 
             int iSharpStill = (int)Sharpen.SharpenParam.Percent200;
-            float iSharpScaleStill = 0.25F;
+            float fSharpScaleStill = 0.25F;
             int iSmoothStill = 0;
-            float iSigmaStill = 0;
+            float fSigmaStill = 0;
 
             LightDXDLL.AD_GetImageEnhanceStill(hldxPtr,
                 ref iSharpStill,
-                ref iSharpScaleStill,
+                ref fSharpScaleStill,
                 ref iSmoothStill,
-                ref iSigmaStill);
+                ref fSigmaStill);
 
             camConfig["SharpStill"] = iSharpStill.ToString();
-            camConfig["SharpScaleStill"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", iSharpScaleStill);
+            camConfig["SharpScaleStill"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", fSharpScaleStill);
             camConfig["SmoothStill"] = iSmoothStill.ToString();
-            camConfig["SmoothSigmaStill"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", iSigmaStill);
+            camConfig["SmoothSigmaStill"] = String.Format(CultureInfo.InvariantCulture, "{0:0.00}", fSigmaStill);
 
             //
             // Bilateral and Median Filter
@@ -186,18 +186,18 @@ namespace PelroLor {
             // AD Control
             //
 
-            int bHisStretch = 0;
-            double fLuminance = 0;
-            double fSaturation = 0;
+            int iHisStretchMode = 0;
+            double fStaticStretchLow = 0;
+            double fStaticStretchHigh = 0;
 
-            // Visual Highlight
-            double fVisualHighlightLevel = 0;
-            double fVisualHighlightStrength = 0;
+            // Dynamic Stretch
+            double fDynamicStretchLow = 0;
+            double fDynamicStretchHigh = 0;
 
-            LightDXDLL.AD_GetAdvancedCamCtrlMode08Param(hldxPtr, ref bHisStretch, ref fVisualHighlightLevel, ref fVisualHighlightStrength, ref fLuminance, ref fSaturation);
+            LightDXDLL.AD_GetAdvancedCamCtrlMode08Param(hldxPtr, ref iHisStretchMode, ref fDynamicStretchLow, ref fDynamicStretchHigh, ref fStaticStretchLow, ref fStaticStretchHigh);
 
-            camConfig["HisStretch_Enable"] = bHisStretch != 0 ? "1" : "0";
-            camConfig["HisStretch_Mode"] = bHisStretch.ToString();
+            camConfig["HisStretch_Enable"] = iHisStretchMode != 0 ? "1" : "0";
+            camConfig["HisStretch_Mode"] = iHisStretchMode.ToString();
             camConfig["AdCtrlMode"] = ((int)videoProperty.adMode).ToString();
 
             IniTool.SaveINI(videoProperty.camType, camConfig, filename);
@@ -299,8 +299,7 @@ namespace PelroLor {
             }
 
             try {
-                short piped = Convert.ToInt16(cfg["Pipes"]);
-                videoProperty.pipes = piped;
+                videoProperty.pipes = Convert.ToInt16(cfg["Pipes"]);
             }
             catch (Exception ex) {
                 System.Windows.MessageBox.Show(ex.Message, "Grab Interval");
@@ -719,7 +718,7 @@ namespace PelroLor {
         }
 
         void winForm_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e) {
-            System.Windows.Input.Key key = System.Windows.Input.KeyInterop.KeyFromVirtualKey((int)e.KeyValue);
+            System.Windows.Input.Key key = System.Windows.Input.KeyInterop.KeyFromVirtualKey(e.KeyValue);
             DFormKeyDown(this, key, e.Control, e.Alt, e.Shift);
         }
     }

@@ -173,7 +173,7 @@ namespace PelroLor
             this.camLoadAnimation.RepeatBehavior = RepeatBehavior.Forever;
             this.camLoadAnimation.AutoReverse = true;
             this.winCanvas = new WinCanvas();
-            this.winCanvas.ObjMode = (App.Version < 3) ? 0 : -4;
+            this.winCanvas.ObjMode = (App.Version < 3) ? 0 : (int)DrawingMode.Drag;
             this.winCanvas.DataContext = this.Model; 
         }
 
@@ -222,7 +222,6 @@ namespace PelroLor
             this.winScanBook.Owner = this;
             this.winScanBook.Closing += winScanBook_Closing;
 
-            var config = App.ConfigCam[this.index];
             this.textBoxFile.LostKeyboardFocus += textBoxFile_LostKeyboardFocus;
             PresentationSource presentationSource = PresentationSource.FromVisual(this);
             Matrix m = presentationSource.CompositionTarget.TransformToDevice;

@@ -92,12 +92,12 @@ namespace PelroLor
         private TextBlock protoTextBlock;
         private Color colorTemp2 = Colors.White;
 
-        private DoubleAnimation visableAnimation;
+        private DoubleAnimation visibleAnimation;
         private DoubleAnimation hiddenAnimation;
 
         public SetRcShift SetSrc;
         public UpdateRoi UpdateMask;
-        public bool alloClose;
+        public bool allowClose;
         public bool zoomIn;
 
         #endregion
@@ -106,7 +106,7 @@ namespace PelroLor
         public WinCanvas()
         {
             InitializeComponent();
-            alloClose = false;
+            allowClose = false;
 
             topDescriptor = DependencyPropertyDescriptor.FromProperty(Canvas.TopProperty, typeof(Rectangle));
             leftDescriptor = DependencyPropertyDescriptor.FromProperty(Canvas.LeftProperty, typeof(Rectangle));
@@ -123,7 +123,7 @@ namespace PelroLor
             imageBrushPrototype = new ImageBrush();
             textBlockPrototype = new TextBlock();
 
-            visableAnimation = new DoubleAnimation(1, new Duration(TimeSpan.FromMilliseconds(500)));
+            visibleAnimation = new DoubleAnimation(1, new Duration(TimeSpan.FromMilliseconds(500)));
             hiddenAnimation = new DoubleAnimation(0, new Duration(TimeSpan.FromMilliseconds(500)));
         }
 
@@ -139,7 +139,7 @@ namespace PelroLor
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            e.Cancel = !alloClose;
+            e.Cancel = !allowClose;
         }
 
         private void Window_StateChanged(object sender, EventArgs e)
@@ -841,7 +841,7 @@ namespace PelroLor
             {
                 drawLength = value;
                 MarkCanvas.DefaultDrawingAttributes.Width = drawLength;
-                if (ObjMode == 12)  //highlighter
+                if (ObjMode == (int)DrawingMode.Pen2)  //highlighter
                     MarkCanvas.DefaultDrawingAttributes.Height = drawLength;
                 else
                     MarkCanvas.DefaultDrawingAttributes.Height = drawLength;

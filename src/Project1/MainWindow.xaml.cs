@@ -953,7 +953,7 @@ namespace PelroLor
                     }
                     else if (win is WinCanvas)
                     {
-                        (win as WinCanvas).alloClose = true;
+                        (win as WinCanvas).allowClose = true;
                     }
 
                     win.Close();
@@ -2195,7 +2195,7 @@ namespace PelroLor
             if (radioCams[RadioCams.currentIndex].videoChannel.enableGallery)
             {
                 radioCams[RadioCams.currentIndex].videoChannel.AddPhotoData(filename);
-                radioCams[RadioCams.currentIndex].videoChannel.scroll3.ScrollToRightEnd();
+                radioCams[RadioCams.currentIndex].videoChannel.scrollGallery.ScrollToRightEnd();
             }
 
             return filename;
