@@ -4,7 +4,7 @@ using System.Windows.Input;
 namespace PelroLor
 {
     /// <summary>
-    /// Interaction logic for winSnapshot.xaml
+    /// Interaction logic for WinSnapshot.xaml
     /// </summary>
     public partial class WinSnapshot : Window
     {
