@@ -28,16 +28,16 @@ namespace PelroLor
 
 			for (int i = 0; i < App.ConfigCam.Count; i++)
 			{
-				string deviceID = App.ConfigCam[i]["Name"];
+				string camName = App.ConfigCam[i]["Name"];
 
-				if (deviceID == string.Empty)
+				if (camName == string.Empty)
 					continue;
 
 				string deviceName = App.ConfigCam[i]["DeviceName"];
 				try
 				{
 					int deviceIndex = Convert.ToInt16(App.ConfigCam[i]["CamIndex"]);
-					panelCam.Children.Add(NewItem(deviceID, listDevice, deviceIndex, deviceName));
+					panelCam.Children.Add(NewItem(camName, listDevice, deviceIndex, deviceName));
 					listIndex.Add(i);
 				}
 				catch (Exception e)
@@ -121,15 +121,15 @@ namespace PelroLor
 				App.ConfigCam[listIndex[i]]["VID"] = "";
 			}
 
-			bool flag = true;
-			string NICapUsb = App.ConfigMain["NICapUsbName"];
+			bool firstNICap = true;
+			string nicapName = App.ConfigMain["NICapUsbName"];
 			for (int i = 0; i < listCombo.Count; i++)  // 檢查是否有兩組 NICapUSB 同時啟用
 			{
 				string deviceName = App.ConfigCam[listIndex[i]]["DeviceName"];
-				if (flag && deviceName == NICapUsb)
+				if (firstNICap && deviceName == nicapName)
 				{
 					App.ConfigCam[listIndex[i]]["DeviceType"] = VideoProperty.DeviceType.NICapUSB.ToString();
-					flag = false;
+					firstNICap = false;
 				}
 				else
 					App.ConfigCam[listIndex[i]]["DeviceType"] = VideoProperty.DeviceType.DirectShow.ToString();
@@ -145,9 +145,9 @@ namespace PelroLor
 
 		private void btnDefault_Click(object sender, RoutedEventArgs e)
 		{
-			string str = FindResource("m_msgDefaultSetting") as string;
-			string str1 = FindResource("m_msgRestore") as string;
-			string msg = string.Format("{0}\n\n{1}", str, str1);
+			string msgDefault = FindResource("m_msgDefaultSetting") as string;
+			string msgRestore = FindResource("m_msgRestore") as string;
+			string msg = string.Format("{0}\n\n{1}", msgDefault, msgRestore);
 			if (MessageBox.Show(msg, "", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation) != MessageBoxResult.OK)
 				return;
 

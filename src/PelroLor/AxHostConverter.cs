@@ -10,7 +10,7 @@ namespace PelroLor
 
         public static stdole.IPictureDisp ImageToPictureDisp(Image image)
         {
-            return (stdole.IPictureDisp)(object)GetIPictureDispFromPicture(image);
+            return (stdole.IPictureDisp)GetIPictureDispFromPicture(image);
         }
 
         public static Image PictureDispToImage(IPictureDisp pictureDisp)

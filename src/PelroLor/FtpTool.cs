@@ -38,15 +38,15 @@ namespace PelroLor
 
                 ftpclt.KeepAlive = false;
 
-                FileStream LocalfileSteam = System.IO.File.OpenRead(inFullPathToLocalFile);
+                FileStream localFileStream = System.IO.File.OpenRead(inFullPathToLocalFile);
 
-                byte[] filebytes = new byte[LocalfileSteam.Length];
+                byte[] filebytes = new byte[localFileStream.Length];
 
-                LocalfileSteam.Read(filebytes, 0, filebytes.Length);
+                localFileStream.Read(filebytes, 0, filebytes.Length);
 
-                LocalfileSteam.Close();
+                localFileStream.Close();
 
-                Stream upSteam = ftpclt.GetRequestStream();
+                Stream upStream = ftpclt.GetRequestStream();
 
 
                 int offset = 0;
@@ -54,12 +54,12 @@ namespace PelroLor
                 int readSize = (filebytes.Length > 2048) ? 2048 : filebytes.Length;
                 while (offset < filebytes.Length)
                 {
-                    upSteam.Write(filebytes, offset, readSize);
+                    upStream.Write(filebytes, offset, readSize);
                     offset += readSize;
                     readSize = ((filebytes.Length - offset) < readSize) ? (filebytes.Length - offset) : readSize;
                 }
 
-                upSteam.Close();
+                upStream.Close();
 
                 ftpclt.GetResponse().Close(); // 服务器对上传文件的回应, 出错时在这里抛出
 

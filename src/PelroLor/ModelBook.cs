@@ -875,8 +875,8 @@ namespace PelroLor
 
         public void AutoRatio(double width, double height)
         {
-            double xratio = SrcWidth > 0 ? (double)width / SrcWidth : 0;
-            double yratio = SrcHeight > 0 ? (double)height / SrcHeight : 0;
+            double xratio = SrcWidth > 0 ? width / SrcWidth : 0;
+            double yratio = SrcHeight > 0 ? height / SrcHeight : 0;
 
             Ratio = xratio < yratio ? xratio : yratio;
 

@@ -17,7 +17,7 @@ namespace PelroLor
         public static string STRING_FILEPATH = "Path";
         public static string STRING_SIZE = "Size";
         public static string STRING_CREATE_TIME = "Created";
-        public static string STRING_WHITE_TIME = "Modified";
+        public static string STRING_WRITE_TIME = "Modified";
 
         public static PhotoData currentSelection;
         public static Action<string> ImageDataClick;
@@ -127,7 +127,7 @@ namespace PelroLor
             {
                 ToolTip = string.Format("{0}: {1}\n{2}: {3:0.0} KB\n{4}: {5}\n{6}: {7}",
                     STRING_FILEPATH, fi.FullName, STRING_SIZE, fi.Length / 1024.0,
-                    STRING_CREATE_TIME, fi.CreationTime, STRING_WHITE_TIME, fi.LastWriteTime);
+                    STRING_CREATE_TIME, fi.CreationTime, STRING_WRITE_TIME, fi.LastWriteTime);
             }
         }
 

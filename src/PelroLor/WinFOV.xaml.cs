@@ -17,8 +17,8 @@ namespace PelroLor
         double fovX;
         double fovY;
 
-        //If token=0, width changed, if token=1, height changed
-        byte token;
+        //If lastEdited=0, width changed, if lastEdited=1, height changed
+        byte lastEdited;
 
         public WinFOV(VideoProperty prop)
         {
@@ -92,7 +92,7 @@ namespace PelroLor
             try
             {
                 double width, height, dpi;
-                if (token == 0)
+                if (lastEdited == 0)
                 {
                     width = Convert.ToDouble(textWidth.Text);
                     height = width * videoProperty.GetVideoSrcRatioHW();
@@ -199,12 +199,12 @@ namespace PelroLor
 
         private void textWidth_KeyDown(object sender, KeyEventArgs e)
         {
-            token = 0;
+            lastEdited = 0;
         }
 
         private void textHeight_KeyDown(object sender, KeyEventArgs e)
         {
-            token = 1;
+            lastEdited = 1;
         }
 
     }

@@ -101,10 +101,10 @@ namespace PelroLor
             {
                 return;
             }
-            float horCm, verCm;
-            ImageTool.CalcFovF(path, out horCm, out verCm, false, 0.7f);
-            this.FovWidth = horCm * 2.54;
-            this.FovHeight = verCm * 2.54;
+            float horInch, verInch;
+            ImageTool.CalcFovF(path, out horInch, out verInch, false, 0.7f);
+            this.FovWidth = horInch * 2.54;
+            this.FovHeight = verInch * 2.54;
             File.Delete(path);
             panelResult.Visibility = Visibility.Visible;
             btnAccept.IsEnabled = true;

@@ -11,7 +11,7 @@ namespace PelroLor
         public static string ok = "OK";
         public static string cancel = "Cancel";
         public static string title = "Rename";
-        public static string illeagle = "Illegal file name";
+        public static string illegal = "Illegal file name";
         public static string hasFile = "The file already exists";
         public static string Result = string.Empty;
 
@@ -38,7 +38,7 @@ namespace PelroLor
             string name = textName.Text.Trim();
             if (name.Length == 0 || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
             {
-                MessageBox.Show(illeagle);
+                MessageBox.Show(illegal);
                 return;
             }
             string newName = Path.Combine(folder, name + textExt.Text);

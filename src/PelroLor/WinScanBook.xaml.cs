@@ -26,8 +26,8 @@ namespace PelroLor
         GrabImage TakePicture; //for mode 1, 2, 3
         GrabImageSplit TakePictureSplit; //for mode 4, 5
         ShowBook ShowResult;
-        GrabStart ContinuosGrabStart;
-        GrabStop ContinuosGrabStop;
+        GrabStart ContinuousGrabStart;
+        GrabStop ContinuousGrabStop;
 
         public delegate bool GrabImage(string fileName, bool rotate, out string outname);
         public delegate bool GrabImageSplit(string fileName, string fileName2, out string outName, out string outName2);
@@ -55,8 +55,8 @@ namespace PelroLor
             this.TakePicture = new GrabImage(Snapshot);
             this.TakePictureSplit = new GrabImageSplit(Snapshot2);
             this.ShowResult = new ShowBook(toViewer);
-            this.ContinuosGrabStart = new GrabStart(funStart);
-            this.ContinuosGrabStop = new GrabStop(funStop);
+            this.ContinuousGrabStart = new GrabStart(funStart);
+            this.ContinuousGrabStop = new GrabStop(funStop);
 
             this.camIndex = camIndex;
         }
@@ -432,13 +432,11 @@ namespace PelroLor
             
             worker.DoWork += delegate(object s, DoWorkEventArgs e)
             {
-                string target2 = target;
-                string[] filenames2 = filenames;
                 Action<int> report = (i) => { worker.ReportProgress(i); };
                 Action complete = () => { e.Result = string.Format("{0}\n{1}",
                     System.Windows.Application.Current.Resources["c_msgSaveSuccess"] as string, target); };
 
-                ITextSharp.CreatePdf(target2, filenames2, report, complete);
+                ITextSharp.CreatePdf(target, filenames, report, complete);
             };
 
             WinProcessing.RunProgress(worker, "Saving...", false);            
@@ -553,12 +551,12 @@ namespace PelroLor
         private void btnAutoGrab_Checked(object sender, RoutedEventArgs e)
         {
             // Book Mode pass true
-            this.ContinuosGrabStart(false, true);
+            this.ContinuousGrabStart(false, true);
         }
 
         private void btnAutoGrab_Unchecked(object sender, RoutedEventArgs e)
         {
-            this.ContinuosGrabStop(false);
+            this.ContinuousGrabStop(false);
         }
 
         private void viewer_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

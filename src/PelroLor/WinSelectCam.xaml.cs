@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -34,14 +33,13 @@ namespace PelroLor
             string name = item.Content as string;
             string nicapname = App.ConfigMain["NICapUsbName"];
             int index = listCam.SelectedIndex;
-            bool isnicap = true;         
             App.AddCam();
-            App.ConfigCam.Last<Dictionary<string, string>>()["Name"] = textName.Text;
-            App.ConfigCam.Last<Dictionary<string, string>>()["CamIndex"] = index.ToString();
-            App.ConfigCam.Last<Dictionary<string, string>>()["DeviceName"] = name;
-            if (isnicap && name == nicapname)
+            App.ConfigCam.Last()["Name"] = textName.Text;
+            App.ConfigCam.Last()["CamIndex"] = index.ToString();
+            App.ConfigCam.Last()["DeviceName"] = name;
+            if (name == nicapname)
             {
-                App.ConfigCam.Last<Dictionary<string, string>>()["DeviceType"] = VideoProperty.DeviceType.NICapUSB.ToString();
+                App.ConfigCam.Last()["DeviceType"] = VideoProperty.DeviceType.NICapUSB.ToString();
             }
             DialogResult = true;
         }

@@ -57,7 +57,7 @@ namespace PelroLor
             WinRename.ok = (this.FindResource("c_btnOK") as String);
             WinRename.cancel = (this.FindResource("c_btnCancel") as String);
             WinRename.title = (this.FindResource("c_textRename") as String);
-            WinRename.illeagle = (this.FindResource("v_msgFileName") as String);
+            WinRename.illegal = (this.FindResource("v_msgFileName") as String);
             WinRename.hasFile = (this.FindResource("c_msgFileExists") as String);
 
             WinSnapshot.MSG = (this.FindResource("v_msgNextpage") as String);
@@ -72,7 +72,7 @@ namespace PelroLor
             PhotoData.STRING_FILEPATH = (this.FindResource("c_textFilePath") as String);
             PhotoData.STRING_SIZE = (this.FindResource("c_textFileSize") as String);
             PhotoData.STRING_CREATE_TIME = (this.FindResource("c_textCreateTime") as String);
-            PhotoData.STRING_WHITE_TIME = (this.FindResource("c_textWriteTime") as String);
+            PhotoData.STRING_WRITE_TIME = (this.FindResource("c_textWriteTime") as String);
 
             InitializeComponent();
             Storyboard.SetTarget(this.Resources["show"] as Storyboard, this);
