@@ -273,16 +273,16 @@ namespace PelroLor
             if (channels != 1 && channels != 3 && channels != 4) return null;
 
             int absHeight = Math.Abs(height);
-            int tw = (width * channels + 3) & (-4);
+            int rowStride = (width * channels + 3) & (-4);
 
             BITMAPINFOHEADER bih = new BITMAPINFOHEADER();
             bih.biSize = bih.Size;
             bih.biWidth = width;
             bih.biHeight = absHeight;
             bih.biPlanes = 1;
-            bih.biBitCount = (short)((int)channels << 3);
+            bih.biBitCount = (short)(channels << 3);
             bih.biCompression = 0;
-            bih.biSizeImage = tw * absHeight;
+            bih.biSizeImage = rowStride * absHeight;
 
             int size = bih.Size + bih.biSizeImage;
 
@@ -306,17 +306,17 @@ namespace PelroLor
             palette.CopyTo(bitmap, bih.Size);
 
             IntPtr p = buffer;
-            int t0 = bih.Size + palette.Length;
-            int t1 = width * channels;
+            int rowOffset = bih.Size + palette.Length;
+            int rowBytes = width * channels;
             if (height < 0)
             {
                 p = p + step * (absHeight - 1);
                 step = -step;
             }
 
-            for (int i = 0; i < absHeight; i++, p += step, t0 += tw)
+            for (int i = 0; i < absHeight; i++, p += step, rowOffset += rowStride)
             {
-                Marshal.Copy(p, bitmap, t0, t1);
+                Marshal.Copy(p, bitmap, rowOffset, rowBytes);
             }
 
             return bitmap;

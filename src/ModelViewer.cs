@@ -99,8 +99,7 @@ namespace PelroLor
 		/// <param name="doc">來源資料</param>
 		public void SaveDocument(string filename, FlowDocument doc)
 		{
-			FlowDocument document = doc;
-			TextRange range = new TextRange(document.ContentStart, document.ContentEnd);
+			TextRange range = new TextRange(doc.ContentStart, doc.ContentEnd);
 			string ext = Path.GetExtension(filename);
 			switch (ext)
 			{
@@ -378,13 +377,13 @@ namespace PelroLor
 			ticket.Count = 0;
 			foreach (var file in ticket.Files)
 			{
-				string untitle = Path.GetFileNameWithoutExtension(file);
-				string imcName = string.Format("{0}.imc", untitle);
+				string baseName = Path.GetFileNameWithoutExtension(file);
+				string imcName = string.Format("{0}.imc", baseName);
 				imcName = Path.Combine(ticket.Folder, imcName);
 				int i = 1;
 				while (File.Exists(imcName))
 				{
-					imcName = string.Format("{0}({1}).imc", untitle, i);
+					imcName = string.Format("{0}({1}).imc", baseName, i);
 					imcName = Path.Combine(ticket.Folder, imcName);
 					i++;
 				}

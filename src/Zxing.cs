@@ -42,8 +42,7 @@ namespace PelroLor
 
 		~Zxing()
 		{
-			IntPtr p = handle;
-			ReleaseZxingStruct(p);
+			ReleaseZxingStruct(handle);
 		}
 		/// <summary>
 		/// 從記憶體中的影像執行條碼解碼
@@ -53,8 +52,8 @@ namespace PelroLor
 			// Zxing *p 的資料格式 24位元 Bitmap 沒有 Alignment
 			System.Drawing.Imaging.BitmapData data = bImage.LockBits(new System.Drawing.Rectangle(0, 0, bImage.Width, bImage.Height),
 				System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-			int quit, width, channels;
-			quit = bImage.Height;
+			int height, width, channels;
+			height = bImage.Height;
 			width = bImage.Width;
 			channels = 3;
 			int step = data.Stride;
@@ -62,10 +61,10 @@ namespace PelroLor
 			// 假如影像是 bottom-up DIB
 			if (step < 0)
 			{
-				vptr = (IntPtr)(vptr.ToInt32() + step * (quit - 1));
+				vptr = (IntPtr)(vptr.ToInt32() + step * (height - 1));
 				step = -step;
 			}
-			int result = ZxingSingleBarcode(handle, vptr, width, quit, channels, step);
+			int result = ZxingSingleBarcode(handle, vptr, width, height, channels, step);
 			bImage.UnlockBits(data);
 			return result;
 		}

@@ -973,11 +973,11 @@ namespace PelroLor
 
 					// 인증코드 Encoding.
 					// 파일 암호화/복호화 버그 검사.
-					string v1 = Convert.ToBase64String(bSha256);
-					string v2 = Convert.ToBase64String(bytes);
+					string storedHash = Convert.ToBase64String(bSha256);
+					string decodedHash = Convert.ToBase64String(bytes);
 
 					//인증코드가 다르다면
-					if(!v1.Equals(v2))
+					if(!storedHash.Equals(decodedHash))
 					{
 						//처리하지 않음.
 						return false;

@@ -12,8 +12,7 @@ namespace PelroLor
 
         public InkCanvasProperty(System.Windows.Controls.InkCanvasEditingMode value, System.Windows.Media.Color color)
         {
-            inkMode = System.Windows.Controls.InkCanvasEditingMode.None;
-            itemMode = (byte)(3);
+            itemMode = 3;
             this.drawAttributes = new System.Windows.Ink.DrawingAttributes();
             this.drawAttributes.Color = color;
             this.colorPen = color;
@@ -41,7 +40,7 @@ namespace PelroLor
             {
                 if (itemMode == 1 || itemMode == 3)
                 {
-                    this.itemHeight = (double)(value / 2);
+                    this.itemHeight = value / 2;
                 }
                 else
                 {
@@ -61,7 +60,7 @@ namespace PelroLor
             {
                 if (itemMode == 2 || itemMode == 3)
                 {
-                    this.itemWidth = (double)(value / 2);
+                    this.itemWidth = value / 2;
                 }
                 else
                 {

@@ -5,7 +5,7 @@ namespace PelroLor
     public class ModiResult
     {
         public int numOfLine;
-        public double avergeTextHeight;
+        public double averageTextHeight;
         public Rect[] lineRect;
         public Int32Rect[] textRect;
         public string[] lineContent;

@@ -19,7 +19,7 @@ namespace PelroLor
         public string contentText;
         public Int32Rect[] wordRect;
         public string[] wordText;
-        public int[] wordReigon;
+        public int[] wordRegion;
         public int[] wordLine;
         public string filename;
         public bool autoWrap = true;
@@ -72,13 +72,13 @@ namespace PelroLor
             foreach (string str in langArray)
             {
                 string[] buf = str.Split('_');
-                string showCause = (buf.Length > 2) ? string.Format("{0}-{1}", buf[1], buf[2]) : buf[1];
-                StringBuilder sb = new StringBuilder(showCause.Length);
+                string showName = (buf.Length > 2) ? string.Format("{0}-{1}", buf[1], buf[2]) : buf[1];
+                StringBuilder sb = new StringBuilder(showName.Length);
 
-                sb.Append(showCause[0]);
-                for (int i = 1; i < showCause.Length; i++)
+                sb.Append(showName[0]);
+                for (int i = 1; i < showName.Length; i++)
                 {
-                    sb.Append(Char.ToLower(showCause[i]));
+                    sb.Append(Char.ToLower(showName[i]));
                 }
                 ListBoxItem item = new ListBoxItem();
                 item.Content = sb.ToString();
@@ -102,7 +102,7 @@ namespace PelroLor
             {
                 try
                 {
-                    Document doc1 = new Document();
+                    new Document();
                 }
                 catch
                 {
@@ -135,7 +135,7 @@ namespace PelroLor
             this.height = image.PixelHeight;
             this.wordRect = new Int32Rect[numOfText];
             this.wordText = new string[numOfText];
-            this.wordReigon = new int[numOfText];
+            this.wordRegion = new int[numOfText];
             this.wordLine = new int[numOfText];
 
             if (numOfText == 0)
@@ -148,7 +148,7 @@ namespace PelroLor
                 MODI.Word word = (MODI.Word)image.Layout.Words[i];
                 wordRect[i] = GetRegion((MODI.IMiRects)word.Rects);
                 wordText[i] = word.Text;
-                wordReigon[i] = word.RegionId;
+                wordRegion[i] = word.RegionId;
                 wordLine[i] = word.LineId;
             }
             doc.Close();
@@ -166,10 +166,10 @@ namespace PelroLor
             //construct the image region
             for (int i = 0; i < numOfText; i++)
             {
-                Int32Rect textReigon = wordRect[i];
-                for (int j = textReigon.Y; j < textReigon.Y + textReigon.Height && j < height; j++)
+                Int32Rect textRegion = wordRect[i];
+                for (int j = textRegion.Y; j < textRegion.Y + textRegion.Height && j < height; j++)
                 {
-                    for (int k = textReigon.X; k < textReigon.X + textReigon.Width && k < width; k++)
+                    for (int k = textRegion.X; k < textRegion.X + textRegion.Width && k < width; k++)
                     {
                         //all the pixel in modi word bounding box are set to i+1, which is i's region value
                         region[k, j] = i + 1;
@@ -318,7 +318,7 @@ namespace PelroLor
             {
                 height_total += rect.Height;
             }
-            result.avergeTextHeight = (numOfText != 0) ? height_total / (double)numOfText : 0;
+            result.averageTextHeight = (numOfText != 0) ? height_total / (double)numOfText : 0;
             result.textRect = wordRect;
             return result;
         }

@@ -63,7 +63,7 @@ namespace PelroLor
         public ColorDialog colorDialog;
         private SolidColorBrush colorBrush1, colorBrush2;//圖片前景色
         public PrintDialog printDialog;
-        Binding bindInkMode, bindAttribulte;
+        Binding bindInkMode, bindAttribute;
         //建構式
         public WindowViewer()
         {
@@ -130,8 +130,8 @@ namespace PelroLor
             //初始化現後張inkcanvas Binding
             bindInkMode = new Binding("InkMode");
             bindInkMode.Source = inkCanvasProperty;
-            bindAttribulte = new Binding("DrawAttributes");
-            bindAttribulte.Source = inkCanvasProperty;
+            bindAttribute = new Binding("DrawAttributes");
+            bindAttribute.Source = inkCanvasProperty;
 
             toolPanelScale.ScaleX = App.uiScale;
             toolPanelScale.ScaleY = App.uiScale;
@@ -224,7 +224,7 @@ namespace PelroLor
         {
             ImageHost img = new ImageHost(imgHosts.Count);
             img.Page = imgHosts.Count;
-            img.inkCanvas.SetBinding(InkCanvas.DefaultDrawingAttributesProperty, bindAttribulte);
+            img.inkCanvas.SetBinding(InkCanvas.DefaultDrawingAttributesProperty, bindAttribute);
             img.inkCanvas.SetBinding(InkCanvas.EditingModeProperty, bindInkMode);
             img.inkCanvas.SizeChanged += inkCanvas_SizeChanged;
             img.PropertyChanged += ImageHost_SelectionChanged;
@@ -235,7 +235,7 @@ namespace PelroLor
         public void CreateImageHost(string path, int index, bool isAdd, bool select=true)
         {
             ImageHost img = new ImageHost(imgHosts.Count);
-            img.inkCanvas.SetBinding(InkCanvas.DefaultDrawingAttributesProperty, bindAttribulte);
+            img.inkCanvas.SetBinding(InkCanvas.DefaultDrawingAttributesProperty, bindAttribute);
             img.inkCanvas.SetBinding(InkCanvas.EditingModeProperty, bindInkMode);
             img.inkCanvas.SizeChanged += inkCanvas_SizeChanged;
             img.PropertyChanged += ImageHost_SelectionChanged;
@@ -261,7 +261,7 @@ namespace PelroLor
         public void InsertImageHost(bool add, string path, int index, bool select=true)
         {
             ImageHost img = new ImageHost(imgHosts.Count);
-            img.inkCanvas.SetBinding(InkCanvas.DefaultDrawingAttributesProperty, bindAttribulte);
+            img.inkCanvas.SetBinding(InkCanvas.DefaultDrawingAttributesProperty, bindAttribute);
             img.inkCanvas.SetBinding(InkCanvas.EditingModeProperty, bindInkMode);
             img.inkCanvas.SizeChanged += inkCanvas_SizeChanged;
             img.PropertyChanged += ImageHost_SelectionChanged;
@@ -1133,11 +1133,11 @@ namespace PelroLor
         {
             if (Model.IsDocument)
             {
-                var m1 = from file in this.photoList
+                var existingFiles = from file in this.photoList
                          where File.Exists(file)
                          select file;
-                if (m1.Count() <= 0) return;
-                WinPrintDialog pd = new WinPrintDialog(m1.ToArray());
+                if (existingFiles.Count() <= 0) return;
+                WinPrintDialog pd = new WinPrintDialog(existingFiles.ToArray());
                 pd.ShowDialog();
             }
             else

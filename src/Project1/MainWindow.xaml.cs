@@ -1949,7 +1949,7 @@ namespace PelroLor
 
                     for (int i = 0; i < modiResult.numOfLine; i++)
                     {
-                        if (modiResult.lineRect[i].Height >= modiResult.avergeTextHeight * 0.2)
+                        if (modiResult.lineRect[i].Height >= modiResult.averageTextHeight * 0.2)
                         {
                             Paragraph para = new Paragraph();
                             para.Inlines.Add(modiResult.lineContent[i]);

@@ -32,7 +32,7 @@ namespace PelroLor.Tests
             Assert.Equal(new Rect(10, 10, 110, 20), result.lineRect[0]);
             Assert.Equal(new Rect(10, 60, 120, 22), result.lineRect[1]);
             Assert.Equal(new[] { 1, 1, 2, 2 }, result.lineIndex);
-            Assert.Equal(20, result.avergeTextHeight);
+            Assert.Equal(20, result.averageTextHeight);
 
             // no word found: nothing to show
             Assert.Null(new ModiTool("blank.jpg").ParseResult());
