@@ -147,13 +147,13 @@ namespace PelroLor
         /// <summary>
         /// FTP 密碼: 以 Windows 使用者的資料保護 (DPAPI) 加密, 程式裡沒有金鑰
         /// </summary>
-        public static string AesEncryption(string text)
+        public static string EncryptPassword(string text)
         {
             byte[] plain = Encoding.UTF8.GetBytes(text ?? string.Empty);
             return Convert.ToBase64String(ProtectedData.Protect(plain, null, DataProtectionScope.CurrentUser));
         }
 
-        public static string AesDecryption(string text)
+        public static string DecryptPassword(string text)
         {
             if (string.IsNullOrEmpty(text))
             {

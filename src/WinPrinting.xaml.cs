@@ -16,7 +16,7 @@ namespace PelroLor
     /// </summary>
     public partial class WinPrinting : Window
     {
-        private static String defultPrinterName;
+        private static String lastPrinterName;
         private List<PrintQueue> printerList;
         private String[] docList;
         private int selectPage;
@@ -56,9 +56,9 @@ namespace PelroLor
             {
                 String printerName = pq.FullName;
                 comboPrinter.Items.Add(printerName);
-                if (printerName == defultPrinterName)
+                if (printerName == lastPrinterName)
                 {
-                    comboPrinter.SelectedItem = defultPrinterName;
+                    comboPrinter.SelectedItem = lastPrinterName;
                     printDialog.PrintQueue = pq;
                 }
             }
@@ -84,9 +84,9 @@ namespace PelroLor
 
         private void CreatePrinterList()
         {
-            EnumeratedPrintQueueTypes[] enumerattionFlags = { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections };
+            EnumeratedPrintQueueTypes[] enumerationFlags = { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections };
             LocalPrintServer printServer = new LocalPrintServer();
-            PrintQueueCollection printQueueCollection = printServer.GetPrintQueues(enumerattionFlags);
+            PrintQueueCollection printQueueCollection = printServer.GetPrintQueues(enumerationFlags);
 
             printerList = new List<PrintQueue>();
             foreach (PrintQueue pq in printQueueCollection)
@@ -308,67 +308,67 @@ namespace PelroLor
 
         private void ApplyTicket()
         {
-            PrintTicket tmp = printDialog.PrintQueue.UserPrintTicket.Clone();
+            PrintTicket ticket = printDialog.PrintQueue.UserPrintTicket.Clone();
             
             if (printProperty.collation)
             {
-                tmp.Collation = (checkCollation.IsChecked.Value) ? Collation.Collated : Collation.Uncollated;
+                ticket.Collation = (checkCollation.IsChecked.Value) ? Collation.Collated : Collation.Uncollated;
             }
             if (printProperty.duplexing)
             {
-                tmp.Duplexing = checkDuplex.IsChecked.Value ? Duplexing.TwoSidedLongEdge : Duplexing.OneSided;
+                ticket.Duplexing = checkDuplex.IsChecked.Value ? Duplexing.TwoSidedLongEdge : Duplexing.OneSided;
             }
             if (btnColor.IsChecked.Value)
             {
-                tmp.OutputColor = OutputColor.Color;
+                ticket.OutputColor = OutputColor.Color;
             }
             else if (btnGray.IsChecked.Value)
             {
-                tmp.OutputColor = OutputColor.Grayscale;
+                ticket.OutputColor = OutputColor.Grayscale;
             }
             else if (btnMono.IsChecked.Value)
             {
-                tmp.OutputColor = OutputColor.Monochrome;
+                ticket.OutputColor = OutputColor.Monochrome;
             }
             if (printProperty.reverse)
             {
-                tmp.PageOrder = checkReverse.IsChecked.Value ? PageOrder.Reverse : PageOrder.Standard;
+                ticket.PageOrder = checkReverse.IsChecked.Value ? PageOrder.Reverse : PageOrder.Standard;
             }
             if (printProperty.landscape)
             {
                 if (btnLandscape.IsChecked.Value)
                 {
-                    tmp.PageOrientation = PageOrientation.Landscape;
+                    ticket.PageOrientation = PageOrientation.Landscape;
                 }
             }
             if (printProperty.portrait)
             {
                 if (btnPortrait.IsChecked.Value)
                 {
-                    tmp.PageOrientation = PageOrientation.Portrait;
+                    ticket.PageOrientation = PageOrientation.Portrait;
                 }
             }
             if (comboQuality.IsEnabled && comboQuality.SelectedItem != null)
             {
-                tmp.PhotoPrintingIntent = (PhotoPrintingIntent)comboQuality.SelectedItem;
+                ticket.PhotoPrintingIntent = (PhotoPrintingIntent)comboQuality.SelectedItem;
             }
             if (comboPaper.IsEnabled && comboPaper.SelectedItem != null)
             {
-                tmp.PageMediaSize = (comboPaper.SelectedItem as ComboBoxItem).Tag as PageMediaSize;
+                ticket.PageMediaSize = (comboPaper.SelectedItem as ComboBoxItem).Tag as PageMediaSize;
             }
             if (comboDPI.IsEnabled && comboDPI.SelectedItem != null)
             {
-                tmp.PageResolution = (comboDPI.SelectedItem as ComboBoxItem).Tag as PageResolution;
+                ticket.PageResolution = (comboDPI.SelectedItem as ComboBoxItem).Tag as PageResolution;
             }
             if (comboNumPerPage.IsEnabled && comboNumPerPage.SelectedItem != null) // 沒有符合的選項時保留原設定
             {
-                tmp.PagesPerSheet = (int)comboNumPerPage.SelectedItem;
+                ticket.PagesPerSheet = (int)comboNumPerPage.SelectedItem;
             }
             if (comboSheet.IsEnabled && comboSheet.SelectedItem != null)
             {
-                tmp.PagesPerSheetDirection = (PagesPerSheetDirection)comboSheet.SelectedItem;
+                ticket.PagesPerSheetDirection = (PagesPerSheetDirection)comboSheet.SelectedItem;
             }
-            printDialog.PrintTicket = tmp;
+            printDialog.PrintTicket = ticket;
         }
         
         private void Print_Click(object sender, RoutedEventArgs e)
@@ -510,7 +510,7 @@ namespace PelroLor
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            defultPrinterName = printDialog.PrintQueue.FullName;
+            lastPrinterName = printDialog.PrintQueue.FullName;
         }
     }
 

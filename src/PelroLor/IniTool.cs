@@ -89,9 +89,9 @@ namespace PelroLor
 
         public static String Read(String Section, String Key, String iniFilePath)
         {
-            StringBuilder tempee = new StringBuilder(1024);
-            GetPrivateProfileString(Section, Key, string.Empty, tempee, 1024, iniFilePath);
-            return tempee.ToString();
+            StringBuilder buffer = new StringBuilder(1024);
+            GetPrivateProfileString(Section, Key, string.Empty, buffer, 1024, iniFilePath);
+            return buffer.ToString();
         }
         #region dllimport
 

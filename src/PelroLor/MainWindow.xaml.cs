@@ -192,7 +192,7 @@ namespace PelroLor
 
             Title = App.VersionName;            
 
-            if (App.Version < 3)
+            if (App.Version < (byte)layoutVersion.Briefing)
             {
                 try
                 {
@@ -298,7 +298,7 @@ namespace PelroLor
                 this.btnSelectACam.Visibility = Visibility.Hidden;
                 this.btnRemoveCam.Visibility = Visibility.Hidden;
             }
-            if (!App.FuncEnable[5] && App.Version < 3)
+            if (!App.FuncEnable[5] && App.Version < (byte)layoutVersion.Briefing)
             {
                 winViewer.hostBuffCount = 1;
                 winViewer.panelLayout.Visibility = Visibility.Hidden;
@@ -355,7 +355,7 @@ namespace PelroLor
             radioCams.Add(cam);
             this.camPanel.Children.Add(cam); 
 
-            if (App.Version < 3)
+            if (App.Version < (byte)layoutVersion.Briefing)
             {
                 PhotoData.AddPhotoRender();
             }            
@@ -479,7 +479,7 @@ namespace PelroLor
                 radioCams[camIndex].videoChannel.btnDevice.Visibility = Visibility.Hidden;
                 VideoChannel.enableSubCam = false;
 
-                if (App.Version == 3)
+                if (App.Version == (byte)layoutVersion.Briefing)
                 {
                     radioCams[camIndex].videoChannel.btnAddCamII.Visibility = Visibility.Hidden;
                     radioCams[camIndex].videoChannel.btnChangeCamII.Visibility = Visibility.Hidden;
@@ -778,7 +778,7 @@ namespace PelroLor
 
         private void SubChannel_Closing(object sender, CancelEventArgs e)
         {
-            if (App.Version < 3)
+            if (App.Version < (byte)layoutVersion.Briefing)
             {
                 radioCams[RadioCams.currentIndex].videoChannel.btnAddCam.IsChecked = false;
             }
@@ -800,7 +800,7 @@ namespace PelroLor
                 int tempSub = RadioCams.subIndex;
                 int tempMain = RadioCams.currentIndex;
 
-                if (App.Version < 3)
+                if (App.Version < (byte)layoutVersion.Briefing)
                 {
                     radioCams[RadioCams.currentIndex].videoChannel.btnAddCam.IsChecked = false;
                 }
@@ -812,7 +812,7 @@ namespace PelroLor
                 RadioCams.subIndex = tempMain;
                 radioCams[tempSub].radioButton.IsChecked = true;
 
-                if (App.Version < 3)
+                if (App.Version < (byte)layoutVersion.Briefing)
                 {
                     radioCams[tempSub].videoChannel.btnAddCam.IsChecked = true;
                 }
@@ -915,7 +915,7 @@ namespace PelroLor
         {
             if (RadioCams.subIndex >= 0)
             {
-                if (App.Version < 3)
+                if (App.Version < (byte)layoutVersion.Briefing)
                 {
                     radioCams[RadioCams.currentIndex].videoChannel.btnAddCam.IsChecked = false;
                 }
@@ -1084,7 +1084,7 @@ namespace PelroLor
             switch (e.Key)
             {
                 case Key.D1:
-                    if ((Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) && App.Version < 3)
+                    if ((Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) && App.Version < (byte)layoutVersion.Briefing)
                     {
                         LayoutMode = 0;
                         e.Handled = true;
@@ -1093,7 +1093,7 @@ namespace PelroLor
                     break;
 
                 case Key.D2:
-                    if ((Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) && App.Version < 3)
+                    if ((Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) && App.Version < (byte)layoutVersion.Briefing)
                     {
                         LayoutMode = 1;
                         e.Handled = true;
@@ -1102,7 +1102,7 @@ namespace PelroLor
                     break;
 
                 case Key.D3:
-                    if ((Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) && App.Version < 3)
+                    if ((Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)) && App.Version < (byte)layoutVersion.Briefing)
                     {
                         LayoutMode = 2;
                         e.Handled = true;
@@ -1309,7 +1309,7 @@ namespace PelroLor
             switch (key)
             {
                 case Key.D1:
-                    if ((ctrl) && App.Version < 3)
+                    if ((ctrl) && App.Version < (byte)layoutVersion.Briefing)
                     {
                         LayoutMode = 0;
                     }
@@ -1317,7 +1317,7 @@ namespace PelroLor
                     break;
 
                 case Key.D2:
-                    if ((ctrl) && App.Version < 3)
+                    if ((ctrl) && App.Version < (byte)layoutVersion.Briefing)
                     {
                         LayoutMode = 1;
                     }
@@ -1325,7 +1325,7 @@ namespace PelroLor
                     break;
 
                 case Key.D3:
-                    if ((ctrl) && App.Version < 3)
+                    if ((ctrl) && App.Version < (byte)layoutVersion.Briefing)
                     {
                         LayoutMode = 2;
                     }
@@ -1362,7 +1362,7 @@ namespace PelroLor
 
                         if (VideoChannel.enableSubCam)
                         {
-                            if (App.Version < 3 && radioCams[RadioCams.currentIndex].videoChannel.btnAddCam.IsEnabled)
+                            if (App.Version < (byte)layoutVersion.Briefing && radioCams[RadioCams.currentIndex].videoChannel.btnAddCam.IsEnabled)
                             {
                                 radioCams[RadioCams.currentIndex].videoChannel.btnAddCam.IsChecked = !radioCams[RadioCams.currentIndex].videoChannel.btnAddCam.IsChecked;
                             }
@@ -1554,7 +1554,7 @@ namespace PelroLor
             WindowState state = LayoutMode >= 2 ? WindowState.Maximized : WindowState.Normal;
             winViewer.WindowState = state;
 
-            if (App.Version == 3)
+            if (App.Version == (byte)layoutVersion.Briefing)
             {
                 radioCams[RadioCams.currentIndex].videoChannel.Hide();
             }
@@ -2154,7 +2154,7 @@ namespace PelroLor
         {
             string filename = radioCams[RadioCams.currentIndex].videoChannel.GetNewFileName(ext);
             Directory.CreateDirectory(Path.GetDirectoryName(filename));
-            using (FileStream stream5 = new FileStream(filename, FileMode.Create))
+            using (FileStream stream = new FileStream(filename, FileMode.Create))
             {
 				BitmapEncoder encoder;
                 switch (ext)
@@ -2189,7 +2189,7 @@ namespace PelroLor
                 }
 				
 				encoder.Frames.Add(BitmapFrame.Create(bs));
-				encoder.Save(stream5);
+				encoder.Save(stream);
 				
             }
             if (radioCams[RadioCams.currentIndex].videoChannel.enableGallery)

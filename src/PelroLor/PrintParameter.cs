@@ -7,7 +7,7 @@ namespace PelroLor
 {
     public static class PrintParameter
     {
-        private const double inch = 2.54;
+        private const double cmPerInch = 2.54;
         public static Dictionary<String, System.Windows.Size> paperType;
         private static String printRange = "All";
         public static int numOfPage = 1;
@@ -27,7 +27,7 @@ namespace PelroLor
 
         public static double GetResolutionFromCm(double cm,double dpi)
         {
-            return (cm*dpi)/inch;
+            return (cm*dpi)/cmPerInch;
         }
         public static System.Windows.Size GetPaperResolution(double dpi,string typeName)
         {
@@ -61,16 +61,16 @@ namespace PelroLor
             {
                 if (range.Contains('-'))
                 {
-                    String[] Restrictions = range.Split('-');
-                    if(Restrictions.Length !=2)
+                    String[] bounds = range.Split('-');
+                    if(bounds.Length !=2)
                     {
                         continue;
                     }
                     int min, max, rangeLen;
                     try
                     {
-                        min = Convert.ToInt16(Restrictions[0]);
-                        max = Convert.ToInt16(Restrictions[1]);
+                        min = Convert.ToInt16(bounds[0]);
+                        max = Convert.ToInt16(bounds[1]);
                     }
                     catch
                     {

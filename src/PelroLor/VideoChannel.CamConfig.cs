@@ -601,7 +601,7 @@ namespace PelroLor
                 Mask = new Rect(0.0, 0.0, 1.0, 1.0);
             }
 
-            if (App.Version == 3)
+            if (App.Version == (byte)layoutVersion.Briefing)
                 LightDXDLL.AD_ANNOTATE_SetROIFloat(this.hldxPtr, (float)Mask.Left,
                     (float)Mask.Top,
                     (float)Mask.Right,

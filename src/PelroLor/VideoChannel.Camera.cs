@@ -313,7 +313,7 @@ namespace PelroLor
                 bool flag = (camConfig["PerspectiveEnable"] == "1");
                 LightDXDLL.AD_SetPerspectiveTransform(hldxPtr, flag);
 
-                if (App.Version < 3)
+                if (App.Version < (byte)layoutVersion.Briefing)
                     btnPerspectiveI.IsChecked = flag;
                 else
                     checkPerspective.IsChecked = flag;
@@ -352,8 +352,8 @@ namespace PelroLor
                 System.Windows.MessageBox.Show(ex.Message, "Image Format");
             }
 
-            AD_ANNOTATE_SetEnableGrabWithAnnotation(hldxPtr, App.Version == 3);
-            AD_ANNOTATE_SetEnableAnnotate(hldxPtr, App.Version == 3);
+            AD_ANNOTATE_SetEnableGrabWithAnnotation(hldxPtr, App.Version == (byte)layoutVersion.Briefing);
+            AD_ANNOTATE_SetEnableAnnotate(hldxPtr, App.Version == (byte)layoutVersion.Briefing);
             AD_ANNOTATE_SetDisableMouseInteraction(hldxPtr, true);
 
             if (videoProperty.GetAdCamCtrlModeEnable(videoProperty.adMode, VideoProperty.AdCamCtrlMode.dynamicStretch))

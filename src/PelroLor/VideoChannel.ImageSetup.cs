@@ -675,7 +675,7 @@ namespace PelroLor
         {
             checkFit.IsChecked = false;
             checkFit.IsEnabled = false;
-            if (App.Version < 3)
+            if (App.Version < (byte)layoutVersion.Briefing)
             {
                 btnPerspectiveI.IsEnabled = false;
                 btnPerspectiveI.Tag = winCanvas.ObjMode;
@@ -711,7 +711,7 @@ namespace PelroLor
         private void PerspectiveLeave()
         {
             checkFit.IsEnabled = true;
-            if (App.Version < 3)
+            if (App.Version < (byte)layoutVersion.Briefing)
             {
                 btnPerspectiveI.IsEnabled = true;
             }
@@ -732,7 +732,7 @@ namespace PelroLor
         {
             if (!isCancel)
             {
-                object mode = (App.Version < 3) ? btnPerspectiveI.Tag : btnPerspective.Tag;
+                object mode = (App.Version < (byte)layoutVersion.Briefing) ? btnPerspectiveI.Tag : btnPerspective.Tag;
                 if (mode != null)
                     winCanvas.ObjMode = (int)mode;
             }
@@ -744,7 +744,7 @@ namespace PelroLor
                     videoProperty.pointsPerspective[i] = values[i];
                 }
                 LightDXDLL.AD_SetPerspectiveTransformParam(hldxPtr, (float)videoProperty.pointsPerspective[0].X, (float)videoProperty.pointsPerspective[0].Y, (float)videoProperty.pointsPerspective[1].X, (float)videoProperty.pointsPerspective[1].Y, (float)videoProperty.pointsPerspective[2].X, (float)videoProperty.pointsPerspective[2].Y, (float)videoProperty.pointsPerspective[3].X, (float)videoProperty.pointsPerspective[3].Y);
-                if (App.Version < 3)
+                if (App.Version < (byte)layoutVersion.Briefing)
                 {
                     btnPerspectiveI.IsChecked = true;
                 }

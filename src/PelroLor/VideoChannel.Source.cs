@@ -190,8 +190,8 @@ namespace PelroLor
             SetScaling();
 
             // Annotation
-            LightDXDLL.AD_ANNOTATE_SetEnableGrabWithAnnotation(hldxPtr, App.Version == 3);
-            LightDXDLL.AD_ANNOTATE_SetEnableAnnotate(hldxPtr, App.Version == 3);
+            LightDXDLL.AD_ANNOTATE_SetEnableGrabWithAnnotation(hldxPtr, App.Version == (byte)layoutVersion.Briefing);
+            LightDXDLL.AD_ANNOTATE_SetEnableAnnotate(hldxPtr, App.Version == (byte)layoutVersion.Briefing);
 
             LightDXDLL.AD_ANNOTATE_SetDisableMouseInteraction(hldxPtr, true);
 

@@ -594,7 +594,7 @@ namespace PelroLor
             }
 
             // 舊機版
-            if (App.Version < 3)
+            if (App.Version < (byte)layoutVersion.Briefing)
             {
                 if (winCanvas.ObjMode == 0)
                 {
@@ -645,7 +645,7 @@ namespace PelroLor
             }
 
             // 舊機版
-            if (App.Version < 3)
+            if (App.Version < (byte)layoutVersion.Briefing)
             {
                 if (objMode == (int)DrawingMode.Drag)
                 {

@@ -155,7 +155,7 @@ namespace PelroLor {
             float fPerspectiveA = 0.0F;
             float fPerspectiveB = 1.0F;
 
-            if (App.Version < 3) {
+            if (App.Version < (byte)layoutVersion.Briefing) {
                 camConfig["PerspectiveEnable"] = btnPerspectiveI.IsChecked.Value ? "1" : "0";
             } else {
                 camConfig["PerspectiveEnable"] = checkPerspective.IsChecked.Value ? "1" : "0";
@@ -377,7 +377,7 @@ namespace PelroLor {
                 SetFtpPath(App.ConfigCam[index]["FtpIp"]);
                 textFtpAccount.Text = App.ConfigCam[index]["FtpAccount"];
 
-                pwBoxFtp.Password = App.AesDecryption(App.ConfigCam[index]["FtpWord"]);
+                pwBoxFtp.Password = App.DecryptPassword(App.ConfigCam[index]["FtpWord"]);
             }
             catch (Exception ex) {
                 System.Windows.MessageBox.Show(ex.Message, "FTP");

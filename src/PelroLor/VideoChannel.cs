@@ -173,7 +173,7 @@ namespace PelroLor
             this.camLoadAnimation.RepeatBehavior = RepeatBehavior.Forever;
             this.camLoadAnimation.AutoReverse = true;
             this.winCanvas = new WinCanvas();
-            this.winCanvas.ObjMode = (App.Version < 3) ? 0 : (int)DrawingMode.Drag;
+            this.winCanvas.ObjMode = (App.Version < (byte)layoutVersion.Briefing) ? 0 : (int)DrawingMode.Drag;
             this.winCanvas.DataContext = this.Model; 
         }
 
@@ -251,7 +251,7 @@ namespace PelroLor
             config["FtpUrlType"] = (bool)radioFtpIp.IsChecked ? "1" : "0";
             config["FtpUrl"] = textBoxHost.Text;
             config["FtpDirectory"] = textFtpFolder.Text;
-            config["FtpWord"] = App.AesEncryption(pwBoxFtp.Password);
+            config["FtpWord"] = App.EncryptPassword(pwBoxFtp.Password);
             config["FtpAccount"] = textFtpAccount.Text;
             config["FtpIp"] = $"{textIP24.Text}.{textIP16.Text}.{textIP8.Text}.{textIP0.Text}:{textFtpPort.Text}";
             bool timerGrab = (bool)this.radioGrabTimer.IsChecked;

@@ -15,7 +15,7 @@ namespace PelroLor
 	/// </summary>
 	public partial class WinPrintDialog : Window
 	{
-		private static string defultPrinterName;
+		private static string lastPrinterName;
 		private int currentPage;
 		private int selectPage;
 		public Image[] images;
@@ -63,8 +63,8 @@ namespace PelroLor
 			foreach (string printerName in PrinterSettings.InstalledPrinters)
 				comboPrinter.Items.Add(printerName);
 
-			if (defultPrinterName != null)
-				comboPrinter.SelectedItem = defultPrinterName;
+			if (lastPrinterName != null)
+				comboPrinter.SelectedItem = lastPrinterName;
 			else
 				comboPrinter.SelectedItem = printDoc.PrinterSettings.PrinterName;
 
@@ -84,7 +84,7 @@ namespace PelroLor
 		private void Window_Closing( object sender, CancelEventArgs e )
 		{
 			if (printDoc != null)
-				defultPrinterName = printDoc.PrinterSettings.PrinterName;
+				lastPrinterName = printDoc.PrinterSettings.PrinterName;
 		}
 
 		private void comboPrinter_SelectionChanged( object sender, SelectionChangedEventArgs e )
