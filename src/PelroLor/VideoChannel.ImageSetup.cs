@@ -500,19 +500,19 @@ namespace PelroLor
                     int thresholdH = Convert.ToInt16(camConfig["ThresholdH"]);
                     int shadowX = Convert.ToInt16(camConfig["ShadowX"]);
                     int shadowY = Convert.ToInt16(camConfig["ShadowY"]);
-                    float clearnRate = Convert.ToSingle(camConfig["ClenRate"], CultureInfo.InvariantCulture);
+                    float cleanRate = Convert.ToSingle(camConfig["ClenRate"], CultureInfo.InvariantCulture);
 
                     sliderThreshold.Value1 = thresholdL;
                     sliderThreshold.Value2 = thresholdH;
                     sliderShadowY.Value = shadowY;
                     sliderShadowX.Value = shadowX;
-                    sliderClenRate.Value = clearnRate;
+                    sliderClenRate.Value = cleanRate;
 
                     LightDXDLL.SetThresholdHigh(hldxPtr, thresholdH);
                     LightDXDLL.SetThresholdLow(hldxPtr, thresholdL);
                     LightDXDLL.SetShadeRemovalWindowX(hldxPtr, shadowX);
                     LightDXDLL.SetShadeRemovalWindowY(hldxPtr, shadowY);
-                    LightDXDLL.SetCopierClean(hldxPtr, clearnRate);
+                    LightDXDLL.SetCopierClean(hldxPtr, cleanRate);
                 }
                 catch (Exception ex)
                 {
