@@ -784,7 +784,7 @@ namespace PelroLor
 
         public string GetBarcodeTypeName(int nIndex)
         {
-            switch (nIndex)
+            switch (GetBarcodeType(nIndex))
             {
                 case _UNKNOWN:
                     return "UNKNOWN";

@@ -61,7 +61,7 @@ namespace PelroLor
 			// 假如影像是 bottom-up DIB
 			if (step < 0)
 			{
-				vptr = (IntPtr)(vptr.ToInt32() + step * (height - 1));
+				vptr = (IntPtr)(vptr.ToInt64() + (long)step * (height - 1));
 				step = -step;
 			}
 			int result = ZxingSingleBarcode(handle, vptr, width, height, channels, step);

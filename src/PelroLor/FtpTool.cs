@@ -38,28 +38,27 @@ namespace PelroLor
 
                 ftpclt.KeepAlive = false;
 
-                FileStream localFileStream = System.IO.File.OpenRead(inFullPathToLocalFile);
+                byte[] filebytes;
 
-                byte[] filebytes = new byte[localFileStream.Length];
-
-                localFileStream.Read(filebytes, 0, filebytes.Length);
-
-                localFileStream.Close();
-
-                Stream upStream = ftpclt.GetRequestStream();
-
-
-                int offset = 0;
-                //readsize越大上传越快，如果过大会导致网络堵塞。
-                int readSize = (filebytes.Length > 2048) ? 2048 : filebytes.Length;
-                while (offset < filebytes.Length)
+                using (FileStream localFileStream = System.IO.File.OpenRead(inFullPathToLocalFile))
                 {
-                    upStream.Write(filebytes, offset, readSize);
-                    offset += readSize;
-                    readSize = ((filebytes.Length - offset) < readSize) ? (filebytes.Length - offset) : readSize;
+                    filebytes = new byte[localFileStream.Length];
+
+                    localFileStream.Read(filebytes, 0, filebytes.Length);
                 }
 
-                upStream.Close();
+                using (Stream upStream = ftpclt.GetRequestStream())
+                {
+                    int offset = 0;
+                    //readsize越大上传越快，如果过大会导致网络堵塞。
+                    int readSize = (filebytes.Length > 2048) ? 2048 : filebytes.Length;
+                    while (offset < filebytes.Length)
+                    {
+                        upStream.Write(filebytes, offset, readSize);
+                        offset += readSize;
+                        readSize = ((filebytes.Length - offset) < readSize) ? (filebytes.Length - offset) : readSize;
+                    }
+                }
 
                 ftpclt.GetResponse().Close(); // 服务器对上传文件的回应, 出错时在这里抛出
 

@@ -171,9 +171,10 @@ namespace PelroLor
             try
             {
                 string str = App.ConfigMain["Path"];
-                DriveInfo driveInfo = new DriveInfo(str);
+                bool isShare = str.StartsWith(@"\\"); // 網路共用路徑沒有磁碟機代號
+                DriveInfo driveInfo = isShare ? null : new DriveInfo(str);
 
-                if (driveInfo.DriveType == DriveType.Fixed || driveInfo.DriveType == DriveType.Network)
+                if (isShare || driveInfo.DriveType == DriveType.Fixed || driveInfo.DriveType == DriveType.Network)
                 {
                     MainFolder = str;
                 }
@@ -315,6 +316,7 @@ namespace PelroLor
             LightDXDLL.ListAllCamerasByOrderW(hldxPtr, stbldx, out nLength);
 
             string str_listedNames = stbldx.ToString(0, nLength);
+            LightDXDLL.RelaeseLightDX(hldxPtr);
 
             string oldName = App.ConfigMain["NICapUsbName"];
             List<string> displayNames = new List<string>();

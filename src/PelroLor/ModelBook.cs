@@ -857,8 +857,10 @@ namespace PelroLor
                 imgSource.EndInit();
                 BitSource = imgSource;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                ClosePicture();
+                MessageBox.Show(e.Message);
             }
         }
 

@@ -383,6 +383,7 @@ namespace PelroLor {
                 else
                     wMarkTxtOpacity = value;
                 OnPropertyChanged("WMarkTxtOpacity");
+                OnPropertyChanged("WMarkTxtFontColorWithOpacity");
             }
         }
 
@@ -415,7 +416,7 @@ namespace PelroLor {
         private Color wMarkTxtFontColor = Colors.Black;
         public Color WMarkTxtFontColor {
             get { return wMarkTxtFontColor; }
-            set { wMarkTxtFontColor = value; OnPropertyChanged("WMarkTxtFontColor"); }
+            set { wMarkTxtFontColor = value; OnPropertyChanged("WMarkTxtFontColor"); OnPropertyChanged("WMarkTxtFontColorWithOpacity"); }
         }
 
         public Color WMarkTxtFontColorWithOpacity {

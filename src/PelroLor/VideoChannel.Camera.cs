@@ -132,6 +132,7 @@ namespace PelroLor
                                             break;
 
 
+                                        startPlayBackWorker.RunWorkerAsync();
                                         return;
                                     }
                                 }
@@ -591,7 +592,10 @@ namespace PelroLor
         private void DeactivateCam()
         {
             if (!hasCam)
+            {
+                RelaeseLightDX(hldxPtr);
                 return;
+            }
 
             StopPreview(hldxPtr);
 

@@ -38,7 +38,7 @@ namespace PelroLor
         {
             if (textBoxOpacity1 != null)
             {
-                textBoxOpacity1.Text = string.Format("{0:1}", sliderOpacity1.Value.ToString());
+                textBoxOpacity1.Text = string.Format("{0:0.0}", sliderOpacity1.Value);
                 winCanvas.drawOpacity = sliderOpacity1.Value;
             }
         }
@@ -276,7 +276,7 @@ namespace PelroLor
                     textBoxTime.Text = "1";
                 }
             }
-            catch (FormatException fe)
+            catch (Exception fe)
             {
                 System.Windows.MessageBox.Show(fe.Message);
                 textBoxTime.Text = "1";

@@ -339,7 +339,7 @@ namespace PelroLor
                     }
 
                     // 最後生成影像格在最前面
-                    data1.Select();
+                    data1?.Select();
 
                     RefreshLabelSelect();
                     scrollGallery.ScrollToRightEnd();
@@ -383,6 +383,7 @@ namespace PelroLor
                     else
                     {
                         times--;
+                        Array.Resize(ref bitmapArray, times);
                     }
                 }
 
@@ -517,9 +518,10 @@ namespace PelroLor
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+                btnRecord.Tag = null;
             }
 
-            recording = true;
+            recording = btnRecord.Tag != null;
 
             // [防呆] 按下錄影後會有2秒鐘的緩衝時間，所以按下錄影時暫時禁用此按鈕
 
@@ -546,7 +548,10 @@ namespace PelroLor
             winTimer.Close();
 
             // 跳回主視窗才加入專案並複製檔案
-            AddMovieData(btnRecord.Tag as string);
+            if (recording)
+            {
+                AddMovieData(btnRecord.Tag as string);
+            }
             recording = false;
 
             // [防呆] 按下結束錄影後，必須有2秒鐘的緩衝時間處理檔案轉換問題

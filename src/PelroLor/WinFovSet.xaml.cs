@@ -97,6 +97,7 @@ namespace PelroLor
             string path = System.IO.Path.GetTempPath();
             path = System.IO.Path.Combine(path, "ictempFile.jpg");
             img.Save(path);
+            img.Dispose();
             if (!File.Exists(path))
             {
                 return;

@@ -42,7 +42,7 @@ namespace PelroLor
                 return;
             }
             string newName = Path.Combine(folder, name + textExt.Text);
-            if (File.Exists(newName) && newName != original)
+            if (File.Exists(newName) && !string.Equals(newName, original, System.StringComparison.OrdinalIgnoreCase))
             {
                 MessageBox.Show(hasFile);
                 return;
