@@ -100,7 +100,7 @@ namespace PelroLor
 		public void SaveDocument(string filename, FlowDocument doc)
 		{
 			TextRange range = new TextRange(doc.ContentStart, doc.ContentEnd);
-			string ext = Path.GetExtension(filename);
+			string ext = Path.GetExtension(filename).ToLowerInvariant();
 			switch (ext)
 			{
 				case ".txt":

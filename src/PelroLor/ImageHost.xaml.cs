@@ -167,7 +167,7 @@ namespace PelroLor
             {
                 // 複数ページのtiffなら、その他のページを先に読み込む (path が同じファイルでも失われないように)
                 List<BitmapFrame> otherPages = new List<BitmapFrame>();
-                string ext = System.IO.Path.GetExtension(filename);
+                string ext = System.IO.Path.GetExtension(filename).ToLowerInvariant();
                 if (format == 5 && (ext == ".tif" || ext == ".tiff"))
                 {
                     TiffBitmapDecoder decoder =
@@ -260,7 +260,7 @@ namespace PelroLor
         /// <param name="path">ファイル名</param>
         public void SaveCanvas(string path, int jpgQuality)
         {
-            switch (System.IO.Path.GetExtension(path))
+            switch (System.IO.Path.GetExtension(path).ToLowerInvariant())
             {
                 default:
                     SaveCanvas(path, 1, jpgQuality);
@@ -292,7 +292,7 @@ namespace PelroLor
         /// <param name="path">ファイル名</param>
         public void SaveCanvas(string path)
         {
-            switch (System.IO.Path.GetExtension(path))
+            switch (System.IO.Path.GetExtension(path).ToLowerInvariant())
             {
                 default:
                     SaveCanvas(path, 1, 70);
@@ -820,7 +820,7 @@ namespace PelroLor
             if(autoSize == 0)
             {
                viewBox.Height = viewBox.Width;
-               viewBox.Width = old_inkCanvasHeight;    // 90, 180, 360回転時のinkCanvasHeightは制作前のサイズ(for scaling img)
+               viewBox.Width = old_inkCanvasHeight * zoomScale;    // 90, 180, 360回転時のinkCanvasHeightは制作前のサイズ(for scaling img)
             }
         }
 

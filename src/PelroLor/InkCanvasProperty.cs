@@ -146,6 +146,7 @@ namespace PelroLor
                         drawAttributes.Height = drawAttributes.Width * 3;
                         break;
                 }
+                this.OnPropertyChanged("PenType");
                 this.OnPropertyChanged("DrawAttributes");
             }
         }

@@ -2159,7 +2159,7 @@ namespace PelroLor
             using (FileStream stream = new FileStream(filename, FileMode.Create))
             {
 				BitmapEncoder encoder;
-                switch (ext)
+                switch (ext.ToLowerInvariant())
                 {
                     case ".bmp":
                         encoder = new BmpBitmapEncoder();

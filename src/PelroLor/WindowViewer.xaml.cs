@@ -98,7 +98,7 @@ namespace PelroLor
             saveDialog.Filter = "JPG|*.jpg;*.jpeg|PNG|*.png|BMP|*.bmp;*.dib|GIF|*.gif|TIFF|*.tif;*.tiff|Multi-page tiff|*.tif;*.tiff";
             openDialog = new OpenFileDialog();
             openDialog.Filter = string.Format("JPG|*.jpg;*.jpeg|PNG|*.png|BMP|*.bmp;*.dib|GIF|*.gif|TIFF|*.tif;*.tiff|{0}|*.jpg;*.jpeg;*.png;*.bmp;*.dib;*.gif;*.tif*;*.tiff", FindResource("c_textAllPictureFiles") as string);
-            openDialog.FilterIndex = 7;
+            openDialog.FilterIndex = 6;
 
             colorDialog = new ColorDialog() ;
             printDialog = new PrintDialog();
@@ -845,7 +845,7 @@ namespace PelroLor
         {
             if (textBoxOpacity != null)
             {
-                textBoxOpacity.Text = string.Format("{0:1}", this.sliderOpacity.Value.ToString());
+                textBoxOpacity.Text = string.Format("{0:0.0}", this.sliderOpacity.Value);
                 ImageHost.drawOpacity = sliderOpacity.Value;
             }
         }
@@ -976,7 +976,8 @@ namespace PelroLor
                     int index = -1;
                     foreach (string path in openDialog.FileNames)
                     {
-                        index = AddImage(path, true, false);
+                        int added = AddImage(path, true, false);
+                        if (added >= 0) index = added;
                     }
                     if (index >= 0) RefreshBuff(index);
                 }
