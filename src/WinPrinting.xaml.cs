@@ -85,13 +85,15 @@ namespace PelroLor
         private void CreatePrinterList()
         {
             EnumeratedPrintQueueTypes[] enumerationFlags = { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections };
-            LocalPrintServer printServer = new LocalPrintServer();
-            PrintQueueCollection printQueueCollection = printServer.GetPrintQueues(enumerationFlags);
-
-            printerList = new List<PrintQueue>();
-            foreach (PrintQueue pq in printQueueCollection)
+            using (LocalPrintServer printServer = new LocalPrintServer())
             {
-                printerList.Add(pq);
+                PrintQueueCollection printQueueCollection = printServer.GetPrintQueues(enumerationFlags);
+
+                printerList = new List<PrintQueue>();
+                foreach (PrintQueue pq in printQueueCollection)
+                {
+                    printerList.Add(pq);
+                }
             }
         }
 
@@ -406,7 +408,11 @@ namespace PelroLor
                                     }
                                 }
                             }
-                            catch { }
+                            catch (Exception ex)
+                            {
+                                MessageBox.Show(ex.Message);
+                                return;
+                            }
                         }
                     }
                     else
@@ -419,7 +425,11 @@ namespace PelroLor
                                 printPage[page - 1] = true;
                             }
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                            return;
+                        }
                     }
                 }
             }

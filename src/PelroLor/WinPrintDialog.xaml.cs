@@ -63,7 +63,7 @@ namespace PelroLor
 			foreach (string printerName in PrinterSettings.InstalledPrinters)
 				comboPrinter.Items.Add(printerName);
 
-			if (lastPrinterName != null)
+			if (lastPrinterName != null && comboPrinter.Items.Contains(lastPrinterName))
 				comboPrinter.SelectedItem = lastPrinterName;
 			else
 				comboPrinter.SelectedItem = printDoc.PrinterSettings.PrinterName;
@@ -149,6 +149,8 @@ namespace PelroLor
 
 		private void radioButton_Checked( object sender, RoutedEventArgs e )
 		{
+			if (sender == btnDirectionH || sender == btnDirectionV) // 邊界隨紙張方向互換
+				canvas.Margin = new Thickness(canvas.Margin.Top, canvas.Margin.Left, canvas.Margin.Bottom, canvas.Margin.Right);
 			UpdateImage();
 		}
 
@@ -304,8 +306,10 @@ namespace PelroLor
 										printPage[page - 1] = true;
 								}
 							}
-							catch
+							catch (Exception ex)
 							{
+								MessageBox.Show(ex.Message);
+								return;
 							}
 						}
 					}
@@ -317,8 +321,10 @@ namespace PelroLor
 							if (page <= printPage.Length && page > 0)
 								printPage[page - 1] = true;
 						}
-						catch
+						catch (Exception ex)
 						{
+							MessageBox.Show(ex.Message);
+							return;
 						}
 					}
 				}
